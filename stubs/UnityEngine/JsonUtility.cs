@@ -72,7 +72,7 @@ namespace UnityEngine
 					p.Converter = reference;
 				else if (typeof(Object).IsAssignableFrom(t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : typeof(object)))
 					p.ItemConverter = reference;
-				if (!t.IsValueType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t))
+				if (!t.IsValueType && t != typeof(string))
 					p.ValueProvider = new DefaultWhenNull(p.ValueProvider, t);
 				return p;
 			}
@@ -89,6 +89,8 @@ namespace UnityEngine
 		/// <summary>Unity writes an empty list or a default object where a field holds null.</summary>
 		sealed class DefaultWhenNull : IValueProvider
 		{
+			internal static readonly object NoObject = new object();
+
 			readonly IValueProvider inner;
 			readonly Type type;
 
@@ -99,6 +101,8 @@ namespace UnityEngine
 				object v = inner.GetValue(target);
 				if (v != null)
 					return v;
+				if (typeof(Object).IsAssignableFrom(type))
+					return NoObject;
 				if (type.IsArray)
 					return Array.CreateInstance(type.GetElementType(), 0);
 				return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
