@@ -72,7 +72,7 @@ namespace UnityEngine
 					p.Converter = reference;
 				else if (typeof(Object).IsAssignableFrom(t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : typeof(object)))
 					p.ItemConverter = reference;
-				if (!t.IsValueType && t != typeof(string))
+				if (!t.IsValueType)
 					p.ValueProvider = new DefaultWhenNull(p.ValueProvider, t);
 				return p;
 			}
@@ -103,6 +103,8 @@ namespace UnityEngine
 					return v;
 				if (typeof(Object).IsAssignableFrom(type))
 					return NoObject;
+				if (type == typeof(string))
+					return "";
 				if (type.IsArray)
 					return Array.CreateInstance(type.GetElementType(), 0);
 				return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
@@ -129,7 +131,7 @@ namespace UnityEngine
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 			{
 				JToken.Load(reader);
-				return existingValue;
+				return existingValue as Object;
 			}
 		}
 	}

@@ -65,7 +65,10 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Scene.FindAll(type).ToArray();
+			Object[] found = Scene.FindAll(type).ToArray();
+			var typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
