@@ -568,7 +568,7 @@ public class GameManager : SPBehavior {
 					}
 				}
 
-				if(pz.objectColors == PuzzleElement.ObjectColors.Light){
+				if(pz.objectColors == PuzzleElement.ObjectColors.Normal){
 					inversion.enabled = false;
 				}else{
 					inversion.enabled = true;

@@ -550,7 +550,7 @@ public class StaffBird : SPBehavior
 
         // The keySignature index follows the order F, C, G, D, A, E, B, so the staff's
         // keySignature list must have at least seven entries in that order. A Sharp tone routes
-        // through sharpBirdMixer, a Flat tone through flatBirdMixer, and a Null tone clears the
+        // through sharpBirdMixer, a Flat tone through flatBirdMixer, and a Natural tone clears the
         // group back to the default output.
         if(audioSource)
         {
@@ -559,7 +559,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.F:
                     tone = staff.keySignature[0].tone;
 
-                    if(staff.keySignature[0].tone == KeySignatureElement.Tone.Null)
+                    if(staff.keySignature[0].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
@@ -575,7 +575,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.C:
                     tone = staff.keySignature[1].tone;
 
-                    if (staff.keySignature[1].tone == KeySignatureElement.Tone.Null)
+                    if (staff.keySignature[1].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
@@ -591,7 +591,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.G:
                     tone = staff.keySignature[2].tone;
 
-                    if (staff.keySignature[2].tone == KeySignatureElement.Tone.Null)
+                    if (staff.keySignature[2].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
@@ -607,7 +607,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.D:
                     tone = staff.keySignature[3].tone;
 
-                    if (staff.keySignature[3].tone == KeySignatureElement.Tone.Null)
+                    if (staff.keySignature[3].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
@@ -623,7 +623,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.A:
                     tone = staff.keySignature[4].tone;
 
-                    if (staff.keySignature[4].tone == KeySignatureElement.Tone.Null)
+                    if (staff.keySignature[4].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
@@ -639,7 +639,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.E:
                     tone = staff.keySignature[5].tone;
 
-                    if (staff.keySignature[5].tone == KeySignatureElement.Tone.Null)
+                    if (staff.keySignature[5].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
@@ -655,7 +655,7 @@ public class StaffBird : SPBehavior
                 case Staff.BaseNote.B:
                     tone = staff.keySignature[6].tone;
 
-                    if (staff.keySignature[6].tone == KeySignatureElement.Tone.Null)
+                    if (staff.keySignature[6].tone == KeySignatureElement.Tone.Natural)
                     {
                         audioSource.outputAudioMixerGroup = null;
                     }
