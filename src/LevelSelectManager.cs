@@ -356,7 +356,7 @@ public class LevelSelectManager : SPBehavior
                 // range.
                 if (Input.GetKeyDown(KeyCode.Return) && highlightedWorld != -1)
                 {
-                    SelectWorld(unlockedWorldList[highlightedWorld]);
+                    unlockedWorldList[highlightedWorld].GoToWorld();
                     highlightedLevel = -1;
                 }
 

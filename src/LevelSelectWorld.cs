@@ -409,7 +409,7 @@ public class LevelSelectWorld : SPBehavior {
         GoToWorld();
     }
     
-    void GoToWorld()
+    public void GoToWorld()
     {
         // Clicks only count while the world is enabled and the game is in WorldSelect.
         if (worldEnabled && gameStatemanager.gameState == GameStateManager.GameState.WorldSelect)
