@@ -405,7 +405,7 @@ public class SettingType
                 value = (T)Convert.ChangeType(stringList[stringListCounter], typeof(T));
                 break;
             case SettingValue.Enum:
-                value = (T)Convert.ChangeType(enumValues, typeof(T));
+                value = (T)Convert.ChangeType(enumeration, typeof(T));
                 break;
         }
 
