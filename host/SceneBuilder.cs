@@ -646,8 +646,8 @@ public static class SceneBuilder
         all.Add(truck.cargoSpriteRenderer);
         em.pickupTruck = truck;
 
-        em.snowWalkOne = SnowWalker(emGo.transform, "SnowWalk1", 14f, all);
-        em.snowWalkTwo = SnowWalker(emGo.transform, "SnowWalk2", -14f, all);
+        em.snowWalkOne = SnowWalker(emGo.transform, "SnowWalk1", 14f);
+        em.snowWalkTwo = SnowWalker(emGo.transform, "SnowWalk2", -14f);
 
         em.cloudParticleSystem = Make("Clouds", emGo.transform, 0f, 4.5f).AddComponent<ParticleSystem>();
         em.snowParticleSystem = Make("Snow", emGo.transform, 0f, 5.5f).AddComponent<ParticleSystem>();
@@ -664,10 +664,12 @@ public static class SceneBuilder
         em.allSpritesList = all;
     }
 
-    static SnowWalk SnowWalker(Transform parent, string name, float x, List<SpriteRenderer> all)
+    static SnowWalk SnowWalker(Transform parent, string name, float x)
     {
+        // SnowWalk never shows or hides a sprite (it parks the walker off screen at x ±14), so the
+        // walker's sprite stays out of allSpritesList, which EnvironmentManager hides at start.
         GameObject go = Make(name, parent, x, -4.4f);
-        all.Add(AddSprite(go, "snow_walker"));
+        AddSprite(go, "snow_walker");
         AudioSource audio = go.AddComponent<AudioSource>();
         audio.clip = Clip("snow_steps", 6f);
         audio.volume = 0.5f;
@@ -916,7 +918,9 @@ public static class SceneBuilder
     {
         GameObject root = EngineDriver.CreatePrefab("FlightBird");
         root.tag = "FlightBird";
-        AddBox(root, 0.6f, 0.4f);
+        // A trigger, so a flight bird parked over a Rest bird gets OnTriggerEnter2D from the next
+        // one and multiplies it.
+        AddBox(root, 0.6f, 0.4f).isTrigger = true;
         FlightBird bird = root.AddComponent<FlightBird>();
         GameObject spriteGo = Make("BirdSprite", root.transform, 0f, 0f);
         bird.birdSpriteRenderer = AddSprite(spriteGo, "flight_bird", Color.black);

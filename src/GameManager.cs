@@ -849,9 +849,6 @@ public class GameManager : SPBehavior {
 				//Thing that will take us back to the menu
 				yield return StartCoroutine(ReturnToLevelSelectRoutine());
 				Debug.Log("Going back to menu");
-				if(OnBackToLevelSelect != null){
-					OnBackToLevelSelect();
-				}
 				yield return new WaitForSeconds(1);
 			}else{
 				if(OnNextLevel != null){

@@ -29,10 +29,12 @@ public class StatisticsManager : SPBehavior {
     }
     private void OnLoadPuzzle(PuzzleElement p)
     {
-        // The timer is zeroed before counting is turned on and a new counting coroutine starts.
+        // The timer is zeroed before counting is turned on and a new counting coroutine starts; the
+        // one of a level left unsolved is stopped first, so time is not counted twice.
         ResetCounters();
         enableCounting = true;
         LoadStats(p);
+        StopAllCoroutines();
         StartCoroutine(CountTimeRoutine());
     }
     void OnPauseGame(GameStateManager.GameState previousState, GameStateManager.GameState state)
