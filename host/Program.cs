@@ -3,7 +3,9 @@
 // loader scene, then runs frames from one command a line (a script file or standard input) and
 // prints what a player would see on `screen`.
 //
-//   dotnet run --project host -- [--data DIR] [--levels DIR] [--seed N] [--version V] [SCRIPT]
+//   dotnet run --project host -- [--data DIR] [--levels DIR] [--seed N] [--version V] [--log-sounds] [SCRIPT]
+//
+// --log-sounds prints every sound played ("Sound: SOURCE plays CLIP via GROUP", EngineDriver.LogSounds).
 //
 // Commands: key K | down K | up K | mouse X Y | click | press | release | wait S | screen | quit
 // (`#` starts a comment; K is a KeyCode name.)
@@ -18,7 +20,7 @@ using UnityEngine;
 internal static class Program
 {
     private const string Usage =
-        "usage: dotnet run --project host -- [--data DIR] [--levels DIR] [--seed N] [--version V] [SCRIPT]";
+        "usage: dotnet run --project host -- [--data DIR] [--levels DIR] [--seed N] [--version V] [--log-sounds] [SCRIPT]";
 
     private static int Main(string[] args)
     {
@@ -83,6 +85,9 @@ internal static class Program
                             return "host: --seed needs a whole number, not " + v;
                         options.Seed = seed;
                     }
+                    break;
+                case "--log-sounds":
+                    EngineDriver.LogSounds = true;
                     break;
                 case "-h":
                 case "--help":
@@ -247,7 +252,7 @@ public static class HostCommands
     }
 }
 
-/// <summary>What a player would see: every enabled renderer on an active object, and the game state.</summary>
+/// <summary>What a player would see: every enabled renderer and playing particle system on an active object, the game state and the cursor.</summary>
 public static class HostScreen
 {
     public static IEnumerable<string> Describe()
@@ -255,8 +260,8 @@ public static class HostScreen
         List<string> lines = new List<string>();
         GameStateManager gsm = UnityEngine.Object.FindObjectOfType<GameStateManager>();
         string state = gsm != null ? gsm.gameState.ToString() : "-";
-        lines.Add(string.Format(CultureInfo.InvariantCulture, "screen: scene {0}, state {1}, time {2:0.00}",
-            EngineDriver.ActiveSceneName, state, Time.time));
+        lines.Add(string.Format(CultureInfo.InvariantCulture, "screen: scene {0}, state {1}, time {2:0.00}, cursor {3}",
+            EngineDriver.ActiveSceneName, state, Time.time, Cursor.visible ? "shown" : "hidden"));
 
         foreach (GameObject go in EngineDriver.SceneObjects.ToList())
         {
@@ -268,6 +273,11 @@ public static class HostScreen
                     continue;
                 lines.Add("  " + DescribeRenderer(go, r));
             }
+            // Particles (clouds, snow) are drawn while their system plays.
+            ParticleSystem ps = go.GetComponent<ParticleSystem>();
+            if (ps != null && ps.isPlaying)
+                lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0} ({1:0.00}, {2:0.00}) particles playing",
+                    go.name, go.transform.position.x, go.transform.position.y));
         }
         lines.Add("screen: end");
         return lines;

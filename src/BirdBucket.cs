@@ -147,6 +147,8 @@ public class BirdBucket : SPBehavior {
     }
 
     public void PlaceInBucket(StaffBird b) {
+        // The bird leaves its row (it may keep the row as a reference for when it comes out).
+        if (b.MusicRow != null) b.MusicRow.RemoveBirdFromRow(b);
         // A new bird goes into the next free slot at the end of the row; a bird already present is
         // snapped back to its own slot.
         if (!birdList.Contains(b)) {

@@ -433,6 +433,9 @@ public class StaffBird : SPBehavior
     /// </summary>
     public void BucketSetup()
     {
+        // A bird going into the bucket leaves its row, so its row no longer counts it (a SoleLine
+        // bird in the bucket must not block the row it started on).
+        if (row != null) row.RemoveBirdFromRow(this);
         row = null;
         currentStaffLocation = 0;
         isBucketBird = true;
@@ -2035,6 +2038,7 @@ public class StaffBird : SPBehavior
             {
                 if(b)
                 {
+                    row.RemoveBirdFromRow(this);
                     row = null;
                     currentStaffLocation = 0;
                     isInBucket = true;
