@@ -95,6 +95,10 @@ public class EnvironmentManager:SPBehavior {
 	private void OnBackToLevelSelect() {
 		environmentActive = false;
 		StopClouds ();
+		snowParticleSystem.Stop ();
+		// BackgroundRain stops itself here, so the next visit rolls the rain afresh.
+		isRaining = false;
+		elements = Elements.None;
 	}
 
 	void OnTransitionOver () {
@@ -119,6 +123,9 @@ public class EnvironmentManager:SPBehavior {
 		case EnvironmentType.MountainField:
 			StartStopRain ();
 			StartClouds ();
+			break;
+		case EnvironmentType.SnowyPlace:
+			StartSnow ();
 			break;
 		default:
 			

@@ -50,6 +50,8 @@ public class LevelAudioManager : SPBehavior {
     //stop when we return to level select
     void OnPreBackToLevelSelect()
     {
+        // Ends the PlayClip chain, so no next track starts after the fade.
+        StopAllCoroutines();
         StartCoroutine(audioSource.FadeOutRoutine(audioSource.volume, 0.0f, 0.2f));
     }
    	void Awake()
