@@ -24,9 +24,6 @@ namespace UnityEngine
 		bool playing;
 		float endsAt;
 
-		/// <summary>Not part of Unity: what this source last played and through which group, for the start and the tests.</summary>
-		public string lastPlayed = "";
-
 		public bool isPlaying
 		{
 			get { return playing && (loop || clip == null || Time.time < endsAt); }
@@ -45,9 +42,9 @@ namespace UnityEngine
 
 		void Played(AudioClip c)
 		{
-			lastPlayed = (c != null ? c.name : "none") + (outputAudioMixerGroup != null ? " via " + outputAudioMixerGroup.name : "");
 			if (EngineDriver.LogSounds)
-				EngineDriver.Print("Sound: " + name + " plays " + lastPlayed);
+				EngineDriver.Print("Sound: " + name + " plays " + (c != null ? c.name : "none")
+					+ (outputAudioMixerGroup != null ? " via " + outputAudioMixerGroup.name : ""));
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		public override string name
 		{
@@ -22,9 +21,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 
 		public T GetComponentInParent<T>()
 		{
@@ -40,13 +36,13 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return go.tag == t; }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform parent_;
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition;
 		public Vector3 localScale = Vector3.one;
-		public Vector3 localEulerAngles;
+		internal Vector3 localEulerAngles;
 
 		public Transform parent
 		{
@@ -76,7 +72,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale); }
 		}
@@ -107,11 +103,6 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulers) { localEulerAngles += eulers; }
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public Transform Find(string childName) { return children.FirstOrDefault(c => c.name == childName); }
-		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-
 		internal IEnumerable<Transform> SelfAndDescendants()
 		{
 			yield return this;
@@ -137,8 +128,6 @@ namespace UnityEngine
 					Scene.Refresh(go);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return enabled_ && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -166,11 +155,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine)
 		{
 			Coroutines.Stop(c => c.owner == this && c.root == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutines.Stop(c => c == routine);
 		}
 
 		public void StopAllCoroutines()

@@ -38,7 +38,6 @@ namespace UnityEngine
 			foreach (GameObject o in Scene.objects.Where(o => o.transform.parent == null).ToList())
 				Scene.DestroyNow(o);
 			Scene.objects.Clear();
-			Scene.destroyQueue.Clear();
 			Scene.activeName = "";
 			Coroutines.running.Clear();
 			scenes.Clear();
@@ -118,7 +117,7 @@ namespace UnityEngine
 				Frame();
 		}
 
-		/// <summary>One frame: input, Start, triggers, mouse messages, Update, routines, end of frame, destroys, scene load.</summary>
+		/// <summary>One frame: input, Start, triggers, mouse messages, Update, routines, end of frame, scene load.</summary>
 		public static void Frame()
 		{
 			Time.frame++;
@@ -142,10 +141,6 @@ namespace UnityEngine
 
 			Coroutines.Step(false);
 			Coroutines.Step(true);
-
-			foreach (Object o in Scene.destroyQueue.ToList())
-				Scene.DestroyNow(o);
-			Scene.destroyQueue.Clear();
 
 			if (pendingScene != null)
 			{

@@ -23,18 +23,12 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool anyKeyDown { get { return down.Count > 0 || buttonDown[0] || buttonDown[1] || buttonDown[2]; } }
 		public static bool GetMouseButtonDown(int b) { return buttonDown[b]; }
-		public static bool GetMouseButton(int b) { return button[b]; }
-		public static bool GetMouseButtonUp(int b) { return buttonUp[b]; }
 		public static Vector3 mousePosition { get { return pointer; } }
 
-		/// <summary>"Mouse X" / "Mouse Y": the pointer's move this frame, scaled as Unity's default sensitivity (0.1 per pixel).</summary>
+		/// <summary>"Mouse X": the pointer's horizontal move this frame, scaled as Unity's default sensitivity (0.1 per pixel).</summary>
 		public static float GetAxis(string axisName)
 		{
-			if (axisName == "Mouse X")
-				return pointerDelta.x * 0.1f;
-			if (axisName == "Mouse Y")
-				return pointerDelta.y * 0.1f;
-			return 0f;
+			return axisName == "Mouse X" ? pointerDelta.x * 0.1f : 0f;
 		}
 	}
 

@@ -18,7 +18,7 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
-		public int GetInstanceID() { return instanceID; }
+		internal int GetInstanceID() { return instanceID; }
 
 		public override string ToString() { return name; }
 
@@ -43,12 +43,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Cloner.Instantiate(original);
-		}
-
-		public static void Destroy(Object obj)
-		{
-			if (obj)
-				Scene.destroyQueue.Add(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -98,8 +92,6 @@ namespace UnityEngine
 		internal bool templateRoot;
 		public string tag = "Untagged";
 		public int layer;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -163,17 +155,6 @@ namespace UnityEngine
 		}
 
 		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-
-		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			var found = new List<T>();
-			foreach (Transform t in transform.SelfAndDescendants())
-				if (includeInactive || t.gameObject.activeInHierarchy || IsTemplate)
-					found.AddRange(t.gameObject.GetComponents<T>());
-			return found.ToArray();
-		}
 
 		public static GameObject FindGameObjectWithTag(string tag)
 		{

@@ -115,8 +115,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
-		public float distance { get; internal set; }
 
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
@@ -142,7 +140,7 @@ namespace UnityEngine
 				if (t >= 0 && t < best)
 				{
 					best = t;
-					hit = new RaycastHit2D { collider = c, distance = t, point = new Vector2(origin.x + dir.x * t, origin.y + dir.y * t) };
+					hit = new RaycastHit2D { collider = c };
 				}
 			}
 			return hit;

@@ -18,7 +18,6 @@ namespace UnityEngine
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 
 		public void SetColor(string property, Color color) { colors[property] = color; }
-		public Color GetColor(string property) { return colors.TryGetValue(property, out Color c) ? c : Color.clear; }
 		public void SetFloat(int id, float value) { floats[id] = value; }
 		public float GetFloat(int id) { return floats.TryGetValue(id, out float v) ? v : 0f; }
 	}
@@ -79,8 +78,8 @@ namespace UnityEngine
 				p.z + screen.z);
 		}
 
-		/// <summary>Not part of Unity's list of called members; the driver uses it to place the pointer.</summary>
-		public Vector3 WorldToScreenPoint(Vector3 world)
+		/// <summary>The driver uses it to place the pointer.</summary>
+		internal Vector3 WorldToScreenPoint(Vector3 world)
 		{
 			Vector3 p = transform.position;
 			float aspect = ScreenWidth / ScreenHeight;
@@ -127,10 +126,7 @@ namespace UnityEngine
 		readonly HashSet<string> triggers = new HashSet<string>();
 		public float speed = 1f;
 
-		/// <summary>Not part of Unity: the last trigger set, for the start's screen.</summary>
-		public string lastTrigger = "";
-
-		public void SetTrigger(string name) { triggers.Add(name); lastTrigger = name; }
+		public void SetTrigger(string name) { triggers.Add(name); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
 	}
 }

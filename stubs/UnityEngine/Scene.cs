@@ -58,7 +58,6 @@ namespace UnityEngine
 	static class Scene
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
-		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static bool building;
 		internal static string activeName = "";
 
