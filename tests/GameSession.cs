@@ -28,16 +28,19 @@ public sealed class GameSession : IDisposable
 			HostCommands.Run(command);
 	}
 
-	/// <summary>From the loader to the level select of the first world, with the keyboard.</summary>
-	public void OpenFirstWorld()
+	/// <summary>From the title to the level select of a world (0-based), with the keyboard.</summary>
+	public void OpenWorld(int world = 0)
 	{
-		Play("wait 2", "key Space", "wait 5", "key RightArrow", "key Return", "wait 4");
+		Play("wait 2", "key Space", "wait 5");
+		for (int i = 0; i <= world; i++)
+			Play("key RightArrow");
+		Play("key Return", "wait 4");
 	}
 
-	/// <summary>From the loader into a level of the first world (0-based), in staff setup.</summary>
-	public void OpenLevel(int level)
+	/// <summary>From the title into a level of a world (both 0-based), in staff setup.</summary>
+	public void OpenLevel(int level, int world = 0)
 	{
-		OpenFirstWorld();
+		OpenWorld(world);
 		for (int i = 0; i <= level; i++)
 			Play("key RightArrow");
 		Play("key Return", "wait 5");

@@ -24,7 +24,7 @@ public class LevelAuthoringTests
 		using (var game = new GameSession())
 		{
 			// LoadPuzzleData acts only in the None, LevelSelect or PostPuzzle state, so not on the title.
-			game.OpenFirstWorld();
+			game.OpenWorld();
 			game.Find<GameManager>().LoadPuzzleData(world, 0);
 			// top bird up two rows (+2), the bottom staff's bird selected and up one row (+1)
 			game.Play("wait 3", "key UpArrow", "key UpArrow", "key RightArrow", "key UpArrow", "key Space", "wait 7");

@@ -59,7 +59,7 @@ public class MenuFlowTests
 	{
 		using (var game = new GameSession(dataDir: Saves.WithSolved("WorldOne", 0)))
 		{
-			game.OpenFirstWorld();
+			game.OpenWorld();
 			LevelSelectManager select = game.Find<LevelSelectManager>();
 			game.Play("key RightArrow", "wait 0.2");
 			Assert.Equal(0, select.HighlightedLevel);

@@ -57,7 +57,6 @@ public class PuzzleTests
 	[Theory]
 	[InlineData(0, 2, "UpArrow UpArrow UpArrow", "Bird value: 5. Nest Value: 5 **SUCCESS**|Bird value: 6. Nest Range: 6 - 8 ||  **SUCCESS**")] // MoveUp, Inbetween
 	[InlineData(1, 0, "UpArrow RightArrow UpArrow UpArrow UpArrow UpArrow", "Bird value: 4. Nest Value: 4 **SUCCESS**|Bird value: 8. Nest Value: 8 **SUCCESS**")] // FlyAway, MoveDown, Growing
-	[InlineData(1, 1, "UpArrow UpArrow RightArrow UpArrow UpArrow UpArrow", "Bird value: 7. Nest Value: 7 **SUCCESS**")] // Single repeat bar
 	[InlineData(2, 0, "UpArrow UpArrow UpArrow UpArrow", "Bird value: 9. Nest Value: 9 **SUCCESS**")] // SoleLine row skipped (bass)
 	[InlineData(2, 1, "UpArrow UpArrow RightArrow UpArrow", "Bird value: 12. Nest Value: 12 **SUCCESS**")] // Rest parks the first bird, multiplies the second
 	[InlineData(3, 0, "UpArrow UpArrow RightArrow UpArrow UpArrow", "Bird on secret spot|Bird value: 7. Nest Range: 6 - 8 ||  **SUCCESS**")] // Invisible on its row, Double bars
@@ -66,7 +65,7 @@ public class PuzzleTests
 	{
 		using (var game = new GameSession(dataDir: Saves.WithAllUnlocked()))
 		{
-			Saves.OpenLevel(game, world, level);
+			game.OpenLevel(level, world);
 			foreach (string k in keys.Split(' '))
 				game.Play("key " + k);
 			game.Play("key Space", "wait 12");

@@ -10,13 +10,8 @@ public static class UnlockedWorlds
 	{
 		// settings button, down to "unlock all", four presses of Return; the scene reloads
 		game.Play("wait 2", "key Space", "wait 5", "mouse 8.1 4.3", "click", "key DownArrow", "key DownArrow",
-			"key Return", "key Return", "key Return", "key Return", "wait 8", "key Space", "wait 5");
-		for (int i = 0; i <= world; i++)
-			game.Play("key RightArrow");
-		game.Play("key Return", "wait 4");
-		for (int i = 0; i <= level; i++)
-			game.Play("key RightArrow");
-		game.Play("key Return", "wait 5");
+			"key Return", "key Return", "key Return", "key Return", "wait 6");
+		game.OpenLevel(level, world);
 		Assert.Equal(GameStateManager.GameState.StaffSetup, game.State);
 	}
 }

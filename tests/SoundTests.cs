@@ -5,30 +5,16 @@ using Xunit;
 
 public class SoundTests
 {
-	/// <summary>From the loader into level `level` (0-based) of world `world` (0-based), every world unlocked.</summary>
-	static void OpenUnlockedLevel(GameSession game, int world, int level)
-	{
-		game.Play("wait 0.5");
-		PlayerPrefsUtility.SetEncryptedInt("unlockall", 1);
-		game.Play("wait 1.5", "key Space", "wait 5");
-		for (int i = 0; i <= world; i++)
-			game.Play("key RightArrow");
-		game.Play("key Return", "wait 4");
-		for (int i = 0; i <= level; i++)
-			game.Play("key RightArrow");
-		game.Play("key Return", "wait 5");
-	}
-
 	[Fact]
 	public void SharpsAndFlatsShowOnTheirRowsAndSoundThroughTheirMixerGroups()
 	{
 		EngineDriver.LogSounds = true;
 		try
 		{
-			using (var game = new GameSession())
+			using (var game = new GameSession(dataDir: Saves.WithAllUnlocked()))
 			{
 				// WorldThree level 1 "Low Winds": bass staff, B flat + C sharp.
-				OpenUnlockedLevel(game, 2, 0);
+				game.OpenLevel(0, 2);
 				Staff staff = game.Find<Staff>();
 				var shown = staff.musicRows.Where(r => r.signatureSymbol.enabled).Select(r => staff.musicRows.IndexOf(r) + " " + r.signatureSymbol.sprite.name);
 				Assert.Equal(new[] { "4 flat", "5 sharp" }, shown.ToArray());
@@ -66,10 +52,10 @@ public class SoundTests
 		EngineDriver.LogSounds = true;
 		try
 		{
-			using (var game = new GameSession())
+			using (var game = new GameSession(dataDir: Saves.WithAllUnlocked()))
 			{
 				// WorldFour level 1 "Hidden Stone": the Invisible bird sits on B4, its secret note is D5.
-				OpenUnlockedLevel(game, 3, 0);
+				game.OpenLevel(0, 3);
 				game.Play("key Space", "wait 3");
 				Assert.True(game.Logged("Bird *not* on secret spot"));
 				Assert.Contains(game.Log, l => l.EndsWith("(Invisible) plays Creek_D5"));

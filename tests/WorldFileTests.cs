@@ -38,18 +38,6 @@ static class Saves
 		PlayerPrefsUtility.SetEncryptedInt("unlockall", 1);
 		return dir;
 	}
-
-	/// <summary>From the loader into level `level` of world `world` (both 0-based), with the keyboard.</summary>
-	public static void OpenLevel(GameSession game, int world, int level)
-	{
-		game.Play("wait 2", "key Space", "wait 5");
-		for (int i = 0; i <= world; i++)
-			game.Play("key RightArrow");
-		game.Play("key Return", "wait 4");
-		for (int i = 0; i <= level; i++)
-			game.Play("key RightArrow");
-		game.Play("key Return", "wait 5");
-	}
 }
 
 public class WorldFileTests
