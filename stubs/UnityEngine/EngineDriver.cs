@@ -66,7 +66,8 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
-		/// <summary>Builds the scene now: no messages while it is built, then Awake and OnEnable for every active object.</summary>
+		/// <summary>Builds the scene now: no messages while it is built, then Awake and OnEnable for every active object;
+		/// prints "Scene loaded: NAME".</summary>
 		public static void LoadScene(string name)
 		{
 			if (!scenes.TryGetValue(name, out Action build))
@@ -88,6 +89,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject o in Scene.objects.Where(o => !before.Contains(o)).ToList())
 				Scene.Refresh(o);
+			Print("Scene loaded: " + name);
 		}
 
 		/// <summary>A template: it and all under it belong to no scene and get no messages until instantiated.</summary>
