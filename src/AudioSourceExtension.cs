@@ -9,6 +9,16 @@ public static class AudioSourceExtension
 {
 	public static IEnumerator FadeInRoutine(this AudioSource source, float fromVol, float toVol, float speed, float delay = 0f)
 	{
+		return Fade(source, fromVol, toVol, speed, delay, true);
+	}
+
+	public static IEnumerator FadeOutRoutine(this AudioSource source, float fromVol, float toVol, float speed, float delay = 0f)
+	{
+		return Fade(source, fromVol, toVol, speed, delay, false);
+	}
+
+	private static IEnumerator Fade(AudioSource source, float fromVol, float toVol, float speed, float delay, bool fadingIn)
+	{
 		if (delay > 0f)
 		{
 			yield return new WaitForSeconds(delay);
@@ -16,7 +26,7 @@ public static class AudioSourceExtension
 
 		source.volume = fromVol;
 
-		if (!source.isPlaying)
+		if (fadingIn && !source.isPlaying)
 		{
 			source.Play();
 		}
@@ -31,29 +41,8 @@ public static class AudioSourceExtension
 		}
 
 		source.volume = toVol;
-	}
 
-	public static IEnumerator FadeOutRoutine(this AudioSource source, float fromVol, float toVol, float speed, float delay = 0f)
-	{
-		if (delay > 0f)
-		{
-			yield return new WaitForSeconds(delay);
-		}
-
-		source.volume = fromVol;
-
-		float p = 0f;
-
-		while (p < 1f)
-		{
-			yield return null;
-			p = TransformExtension.Step(p, speed);
-			source.volume = Mathf.Lerp(fromVol, toVol, Mathf.Clamp(p, 0f, 1f));
-		}
-
-		source.volume = toVol;
-
-		if (toVol <= 0f)
+		if (!fadingIn && toVol <= 0f)
 		{
 			source.Stop();
 		}

@@ -43,7 +43,7 @@ public static class TransformExtension
 	/// </summary>
 	public static IEnumerator EaseIn(this Transform t, Vector3 start, Vector3 end, float speed)
 	{
-		return Move(t, start, end, speed, 0f, null, Ease.In);
+		return Move(start, end, speed, 0f, null, Ease.In, v => t.position = v);
 	}
 
 	/// <summary>
@@ -51,7 +51,7 @@ public static class TransformExtension
 	/// </summary>
 	public static IEnumerator EaseOut(this Transform t, Vector3 start, Vector3 end, float speed, float delay = 0f, Action onComplete = null)
 	{
-		return Move(t, start, end, speed, delay, onComplete, Ease.Out);
+		return Move(start, end, speed, delay, onComplete, Ease.Out, v => t.position = v);
 	}
 
 	/// <summary>
@@ -59,7 +59,7 @@ public static class TransformExtension
 	/// </summary>
 	public static IEnumerator ExtraSmoothStep(this Transform t, Vector3 start, Vector3 end, float speed, float delay = 0f, Action onComplete = null)
 	{
-		return Move(t, start, end, speed, delay, onComplete, Ease.ExtraSmooth);
+		return Move(start, end, speed, delay, onComplete, Ease.ExtraSmooth, v => t.position = v);
 	}
 
 	/// <summary>
@@ -67,21 +67,7 @@ public static class TransformExtension
 	/// </summary>
 	public static IEnumerator EaseOutScale(this Transform t, Vector3 startScale, Vector3 endScale, float speed, float delay)
 	{
-		if (delay > 0f)
-		{
-			yield return new WaitForSeconds(delay);
-		}
-
-		float p = 0f;
-
-		while (p < 1f)
-		{
-			yield return null;
-			p = Step(p, speed);
-			t.localScale = Vector3.Lerp(startScale, endScale, Apply(Ease.Out, p));
-		}
-
-		t.localScale = endScale;
+		return Move(startScale, endScale, speed, delay, null, Ease.Out, v => t.localScale = v);
 	}
 
 	internal enum Ease
@@ -122,7 +108,10 @@ public static class TransformExtension
 		return p + Time.deltaTime * rate;
 	}
 
-	private static IEnumerator Move(Transform t, Vector3 start, Vector3 end, float speed, float delay, Action onComplete, Ease ease)
+	/// <summary>
+	/// Eases a vector (a position or a scale, through set) from start to end.
+	/// </summary>
+	private static IEnumerator Move(Vector3 start, Vector3 end, float speed, float delay, Action onComplete, Ease ease, Action<Vector3> set)
 	{
 		if (delay > 0f)
 		{
@@ -135,10 +124,10 @@ public static class TransformExtension
 		{
 			yield return null;
 			p = Step(p, speed);
-			t.position = Vector3.Lerp(start, end, Apply(ease, p));
+			set(Vector3.Lerp(start, end, Apply(ease, p)));
 		}
 
-		t.position = end;
+		set(end);
 
 		if (onComplete != null)
 		{
