@@ -13,7 +13,7 @@ public sealed class GameSession : IDisposable
 
 	public GameSession(string version = HostOptions.DefaultVersion, string dataDir = null)
 	{
-		DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "birdgame-test-" + Guid.NewGuid().ToString("N"));
+		DataDir = dataDir ?? Saves.NewFolder();
 		HostOptions options = HostOptions.ForRepository(DataDir);
 		options.Version = version;
 		options.Seed = 1;
