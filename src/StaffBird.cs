@@ -348,6 +348,8 @@ public class StaffBird : SPBehavior
     {
         staff = s;
 
+        staffRowList.Clear();
+        staffRowGOList.Clear();
         for (int i = 0; i < s.musicRows.Count; i ++)
         {
             staffRowList.Add(s.musicRows[i]);

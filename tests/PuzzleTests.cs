@@ -53,6 +53,26 @@ public class PuzzleTests
 		}
 	}
 
+	[Fact]
+	public void AStaffBirdReusedOnTheOtherStaffMovesOverThatStaffsRowsOnly()
+	{
+		using (var game = new GameSession(dataDir: Saves.WithAllUnlocked()))
+		{
+			// WorldFour level 1 solved, Space on to level 2: a staff bird on each staff, taken from the pool.
+			game.OpenLevel(0, 3);
+			game.Play("key UpArrow", "key UpArrow", "key RightArrow", "key UpArrow", "key UpArrow", "key Space", "wait 12", "key Space", "wait 8");
+			StaffBird bird = StaffBirds().Single(b => b.staff.staffPagePosition == Staff.StaffPagePosition.PageBottom);
+			// Dragged up two rows, then Down one; R sets it back.
+			game.Play(At(bird), "press", "wait 0.2", "mouse 0 " + bird.staff.musicRows[8].transform.position.y, "wait 0.5", "release", "key DownArrow");
+			Assert.Equal(7, bird.currentStaffLocation);
+			Assert.Equal(bird.staff.musicRows[7].transform.position.y, bird.transform.position.y);
+			game.Play("key R", "wait 2");
+			Assert.Equal(GameStateManager.GameState.StaffSetup, game.State);
+			Assert.Equal(6, bird.currentStaffLocation);
+			Assert.Empty(EngineDriver.Exceptions);
+		}
+	}
+
 	// One row a bird type or bar (data/levels notes give the keys): each flight bird gains each staff bird's value as it passes.
 	[Theory]
 	[InlineData(0, 2, "UpArrow UpArrow UpArrow", "Bird value: 5. Nest Value: 5 **SUCCESS**|Bird value: 6. Nest Range: 6 - 8 ||  **SUCCESS**")] // MoveUp, Inbetween
