@@ -52,8 +52,6 @@ public class Loader : SPBehavior
 					break;
 				}
 
-				PlayerPrefsUtility.SetEncryptedInt(savedGameSettings.prefsList[i].prefKey, 0);
-
 				Debug.Log ("Creating pref: " + savedGameSettings.prefsList[i].prefKey);
 			}
 		}

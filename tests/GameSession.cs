@@ -11,11 +11,12 @@ public sealed class GameSession : IDisposable
 	public readonly string DataDir;
 	public readonly List<string> Log = new List<string>();
 
-	public GameSession(string version = HostOptions.DefaultVersion, string dataDir = null)
+	public GameSession(string version = HostOptions.DefaultVersion, string dataDir = null, string settingsFile = null)
 	{
 		DataDir = dataDir ?? Saves.NewFolder();
 		HostOptions options = HostOptions.ForRepository(DataDir);
 		options.Version = version;
+		options.SettingsFile = settingsFile;
 		options.Seed = 1;
 		EngineDriver.Output = Log.Add;
 		SceneBuilder.Start(options);

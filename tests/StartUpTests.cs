@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -7,16 +8,31 @@ public class StartUpTests
 	[Fact]
 	public void ANewDataFolderGetsTheDefaultPreferencesAndTheGameSceneOpens()
 	{
-		using (var game = new GameSession())
+		// The default preferences with a tint of 2: the player starts with it.
+		string settings = Saves.NewFolder() + ".json";
+		JsonNode defaults = Saves.Read(HostOptions.ForRepository(null).ResolvedSettingsFile);
+		defaults["prefsList"][0]["intValue"] = 2;
+		File.WriteAllText(settings, defaults.ToJsonString());
+		try
 		{
-			game.Play("wait 0.1");
-			Assert.True(game.Logged("Creating pref: tint"));
-			Assert.Equal("v.1.0", PlayerPrefsUtility.GetEncryptedString("version"));
-			game.Play("wait 0.8");
-			Assert.Equal("Loader", EngineDriver.ActiveSceneName);
-			game.Play("wait 0.2");
-			Assert.Equal("BirdGameScene", EngineDriver.ActiveSceneName);
-			Assert.True(Loader.ApplyUpdate);
+			using (var game = new GameSession(settingsFile: settings))
+			{
+				game.Play("wait 0.1");
+				Assert.True(game.Logged("Creating pref: tint"));
+				Assert.Equal(2, PlayerPrefsUtility.GetEncryptedInt("tint"));
+				Assert.Equal("v.1.0", PlayerPrefsUtility.GetEncryptedString("version"));
+				game.Play("wait 0.8");
+				Assert.Equal("Loader", EngineDriver.ActiveSceneName);
+				game.Play("wait 0.2");
+				Assert.Equal("BirdGameScene", EngineDriver.ActiveSceneName);
+				Assert.True(Loader.ApplyUpdate);
+				game.Play("wait 0.1");
+				Assert.Equal(2, game.Find<OtherEffects>().SelectedTintNumber);
+			}
+		}
+		finally
+		{
+			File.Delete(settings);
 		}
 	}
 }
