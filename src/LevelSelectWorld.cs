@@ -437,7 +437,7 @@ public class LevelSelectWorld : SPBehavior {
             {
                 StopCoroutine("ShrinkLevel");
                 StartCoroutine("GrowLevel");
-                levelSelectManager.HighlightedWorld = levelSelectManager.levelSelectWorldList.IndexOf(this);
+                levelSelectManager.HighlightedWorld = levelSelectManager.unlockedWorldList.IndexOf(this);
                 glowSprite.color = Color.white;
                 glowSprite.SetAlpha(1f);
                 glowSprite.GetComponent<OscillateSpriteColor>().PauseOscillation();

@@ -54,6 +54,24 @@ public class MenuFlowTests
 		}
 	}
 
+	// WorldTwo's puzzles solved, WorldOne's not: WorldTwo stays locked and WorldThree is open. Return opens
+	// the world the pointer is on.
+	[Fact]
+	public void ReturnOpensTheHoveredWorldWhenALockedWorldComesBeforeIt()
+	{
+		using (var game = new GameSession(dataDir: Saves.WithSolved("WorldTwo", 0, 1)))
+		{
+			game.Play("wait 2", "key Space", "wait 5");
+			LevelSelectManager select = game.Find<LevelSelectManager>();
+			LevelSelectWorld third = select.levelSelectWorldList[2];
+			Assert.Equal(new[] { select.levelSelectWorldList[0], third }, select.unlockedWorldList);
+			game.Play("mouse " + third.transform.position.x + " " + third.transform.position.y, "wait 0.5", "key Return", "wait 4");
+			Assert.Equal(GameStateManager.GameState.LevelSelect, game.State);
+			Assert.Same(third, select.activeWorld);
+			Assert.Empty(EngineDriver.Exceptions);
+		}
+	}
+
 	[Fact]
 	public void LevelSelectStepsJumpsShowsStatsGoesBackAndReturnLoadsTheLevelWithTheFade()
 	{
