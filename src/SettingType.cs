@@ -384,8 +384,7 @@ public class SettingType
 
     /// <summary>
     /// Converts the stored value with Convert.ChangeType, e.g. GetValue&lt;float&gt;() on an
-    /// Integer setting holding 3 gives 3f. Boolean and button kinds have no case and yield
-    /// default(T).
+    /// Integer setting holding 3 gives 3f. Button kinds have no case and yield default(T).
     /// </summary>
     public T GetValue<T>()
     {
@@ -398,6 +397,9 @@ public class SettingType
                 break;
             case SettingValue.Float:
                 value = (T)Convert.ChangeType(floatValue, typeof(T));
+                break;
+            case SettingValue.Boolean:
+                value = (T)Convert.ChangeType(boolValue, typeof(T));
                 break;
             case SettingValue.StringList:
                 // Reads the list at the current counter, so it needs at least one entry even

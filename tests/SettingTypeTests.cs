@@ -70,6 +70,10 @@ public class SettingTypeTests
 		setting.Increase();
 		Assert.False(setting.BoolValue);
 		setting.Decrease();
+		Assert.True(setting.GetValue<bool>());
+		setting.Decrease();
+		Assert.False(setting.GetValue<bool>());
+		setting.Decrease();
 		setting.Decrease();
 		Assert.False(setting.BoolValue);
 
