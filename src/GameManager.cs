@@ -204,7 +204,7 @@ public class GameManager : SPBehavior {
 		}
 
 		private void OnCallTutorial(){
-			if(OnRunTutorial != null){
+			if(isTutorialLevel && OnRunTutorial != null){
 				OnRunTutorial(tutorialType);
 				runningTutorial = true;
 				switch(tutorialType){

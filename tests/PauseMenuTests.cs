@@ -81,6 +81,10 @@ public class PauseMenuTests
 			Assert.Equal(at, umbrella.transform.position);
 			Assert.False(umbrella.GetComponent<SpriteRenderer>().enabled);
 			Assert.Equal(5f, Camera.main.orthographicSize);
+
+			// The tutorial was left unsolved; level 2 has none, so Escape pauses its flight.
+			game.Play("key RightArrow", "key RightArrow", "key Return", "wait 5", "key Space", "wait 3", "key Escape", "wait 0.1");
+			Assert.Equal(GameStateManager.GameState.Paused, game.State);
 			Assert.Empty(EngineDriver.Exceptions);
 		}
 	}
