@@ -413,11 +413,6 @@ public static class SceneBuilder
         sm.settingsBackground = AddSprite(Make("SettingsBackground", smGo.transform, 0f, 0f), "settings_background");
 
         float[] rowY = { 2f, 0.5f, -1f };
-        // No script hides the unlock button's text or switches its collider off (in Unity the
-        // settings layer did), so the button and its sprite sit at the left edge, outside the
-        // columns the staff birds' rays sweep (x -7 .. 8) and clear of the worlds, level birds,
-        // flight-bird rows and puzzle buttons; its collider is also placed behind (z +1) so any
-        // other collider under the pointer wins.
         const float unlockX = -8.2f;
         string[] headerNames = { "tint", "color option", "unlock" };
         sm.settingHeaders = new List<TypogenicText>();

@@ -51,6 +51,8 @@ public class SettingsManager : SPBehavior {
         arrowSmall = arrowNormal * 0.95f;
         settingsBackground.enabled = false;
         unlockAllSpriteRenderer.enabled = false;
+        unlockAllButton.GetComponent<Renderer>().enabled = false;
+        unlockAllButton.GetComponent<Collider2D>().enabled = false;
         for (int i = 0; i < settingHeaders.Count; i++)
         {
             settingHeaders[i].GetComponent<Renderer>().enabled = false;
@@ -140,6 +142,8 @@ public class SettingsManager : SPBehavior {
             inputEnabled = true;
             SelectGroup();
             unlockAllSpriteRenderer.enabled = true;
+            unlockAllButton.GetComponent<Renderer>().enabled = true;
+            unlockAllButton.GetComponent<Collider2D>().enabled = true;
             for (int i = 0; i < settingHeaders.Count; i++)
             {
                 settingHeaders[i].GetComponent<Renderer>().enabled = true;
@@ -180,6 +184,8 @@ public class SettingsManager : SPBehavior {
             HideAllArrows();
             unlockAllButton.ResetButton();
             unlockAllSpriteRenderer.enabled = false;
+            unlockAllButton.GetComponent<Renderer>().enabled = false;
+            unlockAllButton.GetComponent<Collider2D>().enabled = false;
             OnHideSettings(previousState);
         }
     }

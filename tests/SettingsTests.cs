@@ -7,17 +7,25 @@ public class SettingsTests
 {
 	static string Text(SettingsManager s, int i) { return s.settingValues[i].Text; }
 
+	static bool[] UnlockButtonShown(SettingsManager s)
+	{
+		return new[] { s.unlockAllButton.GetComponent<Renderer>().enabled, s.unlockAllButton.GetComponent<Collider2D>().enabled };
+	}
+
 	[Fact]
 	public void SettingsAreChangedSavedAndReadBackAndUnlockAllUnlocksEveryWorld()
 	{
 		using (var game = new GameSession())
 		{
-			game.Play("wait 2", "key Space", "wait 5", "mouse 8.1 4.3", "click");
+			game.Play("wait 2", "key Space", "wait 5");
 			SettingsManager settings = game.Find<SettingsManager>();
 			OtherEffects effects = game.Find<OtherEffects>();
+			Assert.Equal(new[] { false, false }, UnlockButtonShown(settings));
+			game.Play("mouse 8.1 4.3", "click");
 			Assert.Equal(GameStateManager.GameState.Settings, game.State);
 			Assert.True(settings.settingsBackground.enabled);
 			Assert.All(settings.settingHeaders, h => Assert.True(h.GetComponent<Renderer>().enabled));
+			Assert.Equal(new[] { true, true }, UnlockButtonShown(settings));
 
 			game.Play("key RightArrow", "key RightArrow", "key DownArrow", "key RightArrow", "key RightArrow");
 			Assert.Equal("blue", Text(settings, 0));
@@ -28,6 +36,7 @@ public class SettingsTests
 			game.Play("key Escape", "wait 0.1");
 			Assert.Equal(GameStateManager.GameState.WorldSelect, game.State);
 			Assert.False(settings.settingsBackground.enabled);
+			Assert.Equal(new[] { false, false }, UnlockButtonShown(settings));
 
 			// Unlock all: four presses on the unlock row, then the unlock transition reloads the scene.
 			game.Play("mouse 8.1 4.3", "click", "key DownArrow", "key Return", "key Return", "key Return");
