@@ -25,8 +25,9 @@ public static class SceneBuilder
     public const string LoaderSceneName = "Loader";
     public const string GameSceneName = "BirdGameScene";
 
-    // Camera: orthographic size 5 at 16:9 shows x in [-8.89, 8.89] and y in [-5, 5].
-    public const float CameraSize = 5f;
+    // Camera: orthographic size 5.5 at 16:9 shows x in [-9.78, 9.78] and y in [-5.5, 5.5]: the pointer
+    // reaches BirdBucket's show lines (y 5.25, -5.1) and the tucked bucket's birds stay out of view.
+    public const float CameraSize = 5.5f;
 
     // Staff prefab geometry (DESIGN.md "Prefab geometry"): rows at local y -0.5 + 0.25 i.
     public const int RowCount = 15;

@@ -6,7 +6,7 @@ using Xunit;
 
 public class BirdBucketTests
 {
-	const string ShowBucket = "mouse -4.5 5.6";
+	const string ShowBucket = "mouse -4.5 5.4";
 
 	/// <summary>WorldThree level 3, every world unlocked; `change` may edit the world's data first.</summary>
 	static Staff OpenSnowBucket(GameSession game, Action<PuzzleElement> change = null)
@@ -38,8 +38,11 @@ public class BirdBucketTests
 			Assert.True(a.IsInBucket && b.IsInBucket);
 			Assert.Equal(new[] { a, b }, bucket.BirdList);
 
-			// Pointing above y 5.25 brings the bucket down; bird a (slot 0) onto row 9 at x 0.
+			// The tucked bucket's birds are out of view; pointing above y 5.25, still on the screen, brings
+			// the bucket down; bird a (slot 0) onto row 9 at x 0.
+			Assert.True(a.transform.position.y > Camera.main.orthographicSize);
 			game.Play(ShowBucket, "wait 1.5");
+			Assert.InRange(Input.mousePosition.y, 0f, Camera.ScreenHeight);
 			Assert.Equal(4.91f, a.transform.position.y, 2);
 			Drag(game, -4.5f, 4.91f, 0f, 3.46f);
 			Assert.False(a.IsInBucket);
@@ -48,7 +51,7 @@ public class BirdBucketTests
 			Assert.Equal(new[] { b }, bucket.BirdList);
 
 			// Back above the line while the bucket shows: into the bucket, after b.
-			Drag(game, 0f, 3.46f, 0f, 5.6f);
+			Drag(game, 0f, 3.46f, 0f, 5.4f);
 			Assert.True(a.IsInBucket);
 			Assert.Equal(new[] { b, a }, bucket.BirdList);
 
@@ -91,7 +94,7 @@ public class BirdBucketTests
 			Drag(game, -4.5f, 4.91f, -2f, 2.71f);
 			Assert.False(a.IsInBucket);
 			Assert.Equal(new[] { a }, staff.musicRows[6].BirdsOnRow);
-			Drag(game, -2f, 2.71f, -2f, 5.6f);
+			Drag(game, -2f, 2.71f, -2f, 5.4f);
 			Assert.Equal(new[] { b, a }, staff.birdBucket.BirdList);
 			Assert.Empty(staff.musicRows[6].BirdsOnRow);
 

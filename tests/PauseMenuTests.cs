@@ -40,7 +40,7 @@ public class PauseMenuTests
 			game.Play("key Return", "wait 0.1");
 			Assert.Equal(GameStateManager.GameState.BirdFlight, game.State);
 			Assert.False(menu.background.enabled);
-			Assert.Equal(5f, Camera.main.orthographicSize);
+			Assert.Equal(SceneBuilder.CameraSize, Camera.main.orthographicSize);
 			game.Play("wait 10");
 			Assert.True(game.Logged("Bird value: 6. Nest Range: 6 - 8"));
 			Assert.True(game.Logged("LEVEL IS COMPLETE"));
@@ -80,7 +80,7 @@ public class PauseMenuTests
 			Assert.False(bus.GetComponent<SpriteRenderer>().enabled);
 			Assert.Equal(at, umbrella.transform.position);
 			Assert.False(umbrella.GetComponent<SpriteRenderer>().enabled);
-			Assert.Equal(5f, Camera.main.orthographicSize);
+			Assert.Equal(SceneBuilder.CameraSize, Camera.main.orthographicSize);
 
 			// The tutorial was left unsolved; level 2 has none, so Escape pauses its flight.
 			game.Play("key RightArrow", "key RightArrow", "key Return", "wait 5", "key Space", "wait 3", "key Escape", "wait 0.1");
@@ -108,7 +108,7 @@ public class PauseMenuTests
 			Assert.Equal(GameStateManager.GameState.WorldSelect, game.State);
 			Assert.False(quit.quitHeaderRenderer.enabled);
 			Assert.False(noise.enabled);
-			Assert.Equal(5f, Camera.main.orthographicSize);
+			Assert.Equal(SceneBuilder.CameraSize, Camera.main.orthographicSize);
 			game.Play("key RightArrow", "key Return", "wait 4", "key RightArrow", "key Return", "wait 5");
 			Assert.Equal(GameStateManager.GameState.StaffSetup, game.State);
 
