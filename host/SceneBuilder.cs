@@ -668,6 +668,8 @@ public static class SceneBuilder
         AddSprite(go, "snow_walker");
         AudioSource audio = go.AddComponent<AudioSource>();
         audio.clip = Clip("snow_steps", 6f);
+        // SnowWalk plays the steps once when a walk starts and stops them when it ends, so they loop.
+        audio.loop = true;
         audio.volume = 0.5f;
         SnowWalk walk = go.AddComponent<SnowWalk>();
         walk.audioSource = audio;
