@@ -138,7 +138,7 @@ public class CityBus : SPBehavior
 		// Stopping by string only affects routines started by string, which is why StartBusRoutine
 		// uses the string form.
 		StopCoroutine("NewDriveBusRoutine");
-		if (controller != null && controller.state == CoroutineState.Running)
+		if (controller != null && controller.state != CoroutineState.Finished)
 		{
 			controller.Stop();
 		}

@@ -136,11 +136,11 @@ public class PickupTruck : SPBehavior
 			{
 				// Sides alternate. With base 0 and velocity 0.005, one tick picks 0..0.005 and the
 				// next picks 0..-0.005.
-				num = UnityEngine.Random.Range(0f, truckPosition.y + rumbleVelocity);
+				num = UnityEngine.Random.Range(truckPosition.y, truckPosition.y + rumbleVelocity);
 			}
 			else
 			{
-				num = UnityEngine.Random.Range(0f, truckPosition.y - rumbleVelocity);
+				num = UnityEngine.Random.Range(truckPosition.y, truckPosition.y - rumbleVelocity);
 			}
 			truckRumbleDir *= -1;
 			truckSpriteRenderer.transform.SetLocalY(num);
@@ -152,7 +152,7 @@ public class PickupTruck : SPBehavior
 	{
 		// Stops by string to match StartCoroutine("NewDriveTruckRoutine").
 		StopCoroutine("NewDriveTruckRoutine");
-		if (controller != null && controller.state == CoroutineState.Running)
+		if (controller != null && controller.state != CoroutineState.Finished)
 		{
 			controller.Stop();
 		}

@@ -77,7 +77,7 @@ public class SnowWalk : SPBehavior {
 		StopCoroutine("FirstWalkRoutine");
 		StopCoroutine("WaitRoutine");
 		if(walkController != null){
-			if(walkController.state == CoroutineState.Running){
+			if(walkController.state != CoroutineState.Finished){
 				walkController.Stop();
 			}
 		}
@@ -194,7 +194,7 @@ public class SnowWalk : SPBehavior {
 			snowWalkEnabled = false;
 			transform.SetX(14f);
 			if(walkController != null){
-				if(walkController.state == CoroutineState.Running){
+				if(walkController.state != CoroutineState.Finished){
 					walkController.Stop();
 				}
 			}

@@ -239,11 +239,11 @@ public class Umbrella : SPBehavior
 			spriteRenderer.enabled = false;
 			// Moves back to the right edge, ready for the next start.
 			transform.SetX(14f);
-			if (moveUmbrellaController != null && moveUmbrellaController.state == CoroutineState.Running)
+			if (moveUmbrellaController != null && moveUmbrellaController.state != CoroutineState.Finished)
 			{
 				moveUmbrellaController.Stop();
 			}
-			if (bounceController != null && bounceController.state == CoroutineState.Running)
+			if (bounceController != null && bounceController.state != CoroutineState.Finished)
 			{
 				bounceController.Stop();
 			}

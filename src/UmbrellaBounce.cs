@@ -29,6 +29,8 @@ public class UmbrellaBounce : SPBehavior {
     }
 
     public void StartMoving() {
+        // A bounce still finishing its half-cycle is stopped, so only one loop runs.
+        StopAllCoroutines();
         bounceEnabled = true;
         StartCoroutine(BounceRoutine());
     }
