@@ -319,7 +319,7 @@ public class MusicRow : SPBehavior
 										
 										bool breakOut = false;
 										
-										for (int n = birdsOnRow [i].currentStaffLocation; n > -3; n--)
+										for (int n = birdsOnRow [i].currentStaffLocation; n > -1; n--)
 										{
 											if (birdsOnRow [i].staff.musicRows [n].CanPlaceOnRow ())
 											{

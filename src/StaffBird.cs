@@ -713,10 +713,10 @@ public class StaffBird : SPBehavior
             {
                 checkedFlightBirds.Add(b);
 
-                // An Invisible bird adds its value only when its current sound matches the
+                // An Invisible bird adds its value only when its row's sound matches the
                 // marker's sound. Otherwise the flight bird is garbled. The note is logged and
                 // played either way.
-                if(noteSound == invisibleMarker.noteSound)
+                if(row.noteSound == invisibleMarker.noteSound)
                 {
                     Debug.Log("Bird on secret spot");
                     b.AddValue((int)noteValue); // Add the noteValue to the flight bird's addValue total

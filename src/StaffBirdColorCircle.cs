@@ -37,8 +37,7 @@ public class StaffBirdColorCircle : SPBehavior
 
 	private void OnResetLevel()
 	{
-		StopCoroutine(GrowCircleRoutine());
-		StopCoroutine(AnimateCircleColor());
+		StopAllCoroutines();
 	}
 
 	private void OnPauseGame(GameStateManager.GameState ps, GameStateManager.GameState gs)

@@ -80,7 +80,8 @@ public class PuzzleTests
 	[InlineData(2, 0, "UpArrow UpArrow UpArrow UpArrow", "Bird value: 9. Nest Value: 9 **SUCCESS**")] // SoleLine row skipped (bass)
 	[InlineData(2, 1, "UpArrow UpArrow RightArrow UpArrow", "Bird value: 12. Nest Value: 12 **SUCCESS**")] // Rest parks the first bird, multiplies the second
 	[InlineData(3, 0, "UpArrow UpArrow RightArrow UpArrow UpArrow", "Bird on secret spot|Bird value: 7. Nest Range: 6 - 8 ||  **SUCCESS**")] // Invisible on its row, Double bars
-	[InlineData(3, 0, "UpArrow RightArrow UpArrow UpArrow", "Bird *not* on secret spot|**FAILURE**")] // Invisible off its row
+	[InlineData(2, 0, "DownArrow DownArrow DownArrow DownArrow DownArrow RightArrow DownArrow DownArrow DownArrow DownArrow DownArrow DownArrow DownArrow DownArrow", "Bird value: -8. Nest Value: 9 **FAILURE**")] // SoleLine onto the bass bottom row pushes the other bird up
+	[InlineData(3, 0, "UpArrow RightArrow UpArrow UpArrow", "Bird *not* on secret spot|!Bird on secret spot|**FAILURE**")] // Invisible off its row, passed twice
 	public void FlightAddsEachStaffBirdsValueAsItsTypeSays(int world, int level, string keys, string expected)
 	{
 		using (var game = new GameSession(dataDir: Saves.WithAllUnlocked()))
@@ -89,8 +90,9 @@ public class PuzzleTests
 			foreach (string k in keys.Split(' '))
 				game.Play("key " + k);
 			game.Play("key Space", "wait 12");
+			// A line starting with ! must not be logged.
 			foreach (string line in expected.Split('|'))
-				Assert.True(game.Logged(line), line);
+				Assert.True(game.Logged(line.TrimStart('!')) != line.StartsWith("!"), line);
 			Assert.Equal(!expected.Contains("FAILURE"), game.Logged("LEVEL IS COMPLETE"));
 			Assert.Empty(EngineDriver.Exceptions);
 		}
@@ -117,9 +119,17 @@ public class PuzzleTests
 				Assert.Equal(3, flight.BirdValue);
 				Assert.Equal(start, flight.transform.position.x);
 
-				game.Play("key Return", "wait 1", "key Delete");
+				// Delete just after the flight bird has passed the staff bird: the reset stops the bird's
+				// circle animation, so the circle stays clear once the level is set up again.
+				SpriteRenderer circle = bird.colorCircle.GetComponent<SpriteRenderer>();
+				game.Play("key Return");
+				for (int i = 0; i < 200 && circle.color.a == 0f; i++)
+					game.Play("wait 0.05");
+				game.Play("key Delete", "wait 0.8");
 				Assert.True(game.Logged("Short circuiting puzzle"));
-				game.Play("wait 1.5");
+				Assert.Equal(GameStateManager.GameState.StaffSetup, game.State);
+				Assert.Equal(0f, circle.color.a);
+				game.Play("wait 0.7");
 				Assert.Equal(GameStateManager.GameState.StaffSetup, game.State);
 				Assert.Equal(7, bird.currentStaffLocation);
 				Assert.Equal(start, flight.transform.position.x);
