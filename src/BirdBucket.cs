@@ -65,6 +65,8 @@ public class BirdBucket : SPBehavior {
         GameManager.OnStaffSetup -= OnStaffSetup;
         GameManager.OnFullReset -= OnFullReset;
         GameManager.OnStartFlight -= OnStartFlight;
+        // Deactivation ends the mouse listener, so the next EnableBucket must start a new one.
+        bucketEnabled = false;
     }
 
     private void OnStaffSetup() {
@@ -198,6 +200,7 @@ public class BirdBucket : SPBehavior {
         refBirdsList.Clear();
         if (bucketEnabled) {
             bucketEnabled = false;
+            mouseListenerController.Stop();
             
             if (bucketSprite) {
                 bucketSprite.enabled = false;

@@ -75,6 +75,13 @@ public class BirdBucketTests
 			game.Play("wait 8");
 			Assert.True(game.Logged("Bird value: 5. Nest Value: 5 **SUCCESS**"));
 			Assert.True(game.Logged("LEVEL IS COMPLETE"));
+
+			// The world's last level: Space goes back to level select. Opened again, the bucket still comes in.
+			game.Play("key Space", "wait 8", "key RightArrow", "key RightArrow", "key RightArrow", "key Return", "wait 5");
+			staff = game.Find<Staff>();
+			Assert.True(staff.staffBirdList[0].IsInBucket);
+			game.Play(ShowBucket, "wait 1.5");
+			Assert.Equal(4.91f, staff.staffBirdList[0].transform.position.y, 2);
 			Assert.Empty(EngineDriver.Exceptions);
 		}
 	}
