@@ -881,7 +881,11 @@ public class GameManager : SPBehavior {
 			if(OnPreLeaveLevel != null){
 				OnPreLeaveLevel();
 			}
-			ResumeGameSetup();
+			// Only a paused game resumes, and the resumed state is back before the short circuit
+			// reads it.
+			if(gamePaused){
+				yield return StartCoroutine(ResumeGameRoutine());
+			}
 			ShortCircuitPuzzle();
 			yield return StartCoroutine(Wait(1));
 			exitingLevel = false;
