@@ -113,7 +113,10 @@ public class BackToLvlsManagerButton : SPBehavior {
 	}
 
 	void OnMouseUp(){
-		ButtonAction ();
+		// A press dragged off the button and released elsewhere does nothing.
+		if (mouseInText) {
+			ButtonAction ();
+		}
 	}
 
 	void OnMouseEnter(){
@@ -130,7 +133,7 @@ public class BackToLvlsManagerButton : SPBehavior {
 	void OnMouseExit(){
         if (buttonEnabled)
         {
-    		mouseInText = true;
+    		mouseInText = false;
     		text.ColorTopLeft = Color.black;
     		transform.localScale = normalSize;
         }

@@ -141,11 +141,14 @@ public class PauseMenuManagerButton : SPBehavior
 
     /// <summary>
     /// Unity sends this on release of a press that began on this collider, even if the pointer has
-    /// since left it.
+    /// since left it, so the entry acts only when the pointer is still inside.
     /// </summary>
     void OnMouseUp()
     {
-        ButtonAction();
+        if (this.mouseInText)
+        {
+            ButtonAction();
+        }
     }
 
     void OnMouseEnter()
@@ -166,7 +169,7 @@ public class PauseMenuManagerButton : SPBehavior
     {
         if (this.buttonEnabled)
         {
-            this.mouseInText = true;
+            this.mouseInText = false;
             this.text.ColorTopLeft = Color.black;
             transform.localScale = this.normalSize;
         }

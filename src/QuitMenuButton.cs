@@ -117,9 +117,12 @@ public class QuitMenuButton : SPBehavior {
 
     void OnMouseUp()
     {
-        // buttonEnabled is not checked here. Hidden options get no mouse-up only because
-        // DisableButton turns off their collider.
-        ButtonAction();
+        // Acts only while enabled (Quit disables it once it has fired) and when the release is
+        // still over the option.
+        if (buttonEnabled && mouseInText)
+        {
+            ButtonAction();
+        }
     }
     void OnMouseEnter()
     {
@@ -137,7 +140,7 @@ public class QuitMenuButton : SPBehavior {
     {
         if (buttonEnabled)
         {
-            mouseInText = true;
+            mouseInText = false;
             text.ColorTopLeft = Color.black;
             transform.localScale = normalSize;
         }

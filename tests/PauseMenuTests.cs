@@ -103,6 +103,11 @@ public class PauseMenuTests
 			Assert.True(noise.enabled);
 			Assert.Equal(4.25f, Camera.main.orthographicSize);
 
+			// A press on "quit" dragged off it and released there does not quit.
+			game.Play("mouse 1.75 -0.3", "press", "mouse 1.75 2", "release", "wait 1");
+			Assert.Equal(GameStateManager.GameState.PreQuit, game.State);
+			Assert.False(EngineDriver.QuitRequested);
+
 			// Escape is Resume: the prompt closes and world select takes keys again.
 			game.Play("key Escape", "wait 0.1");
 			Assert.Equal(GameStateManager.GameState.WorldSelect, game.State);
