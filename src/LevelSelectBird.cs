@@ -157,7 +157,7 @@ public class LevelSelectBird : SPBehavior {
 			infoTextPosition = LevelSelectManager.InfoTextPosition.BottomLeft;
 			return;
 		}
-		if(transform.position.x < 0 && transform.position.y > 0){
+		if(transform.position.x > 0 && transform.position.y < 0){
 			infoTextPosition = LevelSelectManager.InfoTextPosition.BottomRight;
 		}
 	}

@@ -84,8 +84,13 @@ public class MenuFlowTests
 			Assert.Equal("Attempts: 2\nTime: 0:42", Info(game));
 			game.Play("key D", "wait 0.2");
 			Assert.Equal("Attempts: 0\nTime: ---", Info(game));
+			// Level 3's bird laid out in the bottom-right quarter: its info text goes below right of it.
+			LevelSelectBird third = select.activeWorld.levelBirdList[2];
+			third.transform.position = new Vector3(3f, -2f, 0f);
+			third.SetInfoTextPosition();
 			game.Play("key LeftArrow", "key A");
 			Assert.Equal(2, select.HighlightedLevel);
+			Assert.Equal(new Vector3(4f, -2.5f, 0f), select.levelInfoText.transform.position);
 			game.Play("key UpArrow");
 			Assert.Equal(0, select.HighlightedLevel);
 			game.Play("key S");
