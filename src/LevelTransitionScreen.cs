@@ -139,6 +139,9 @@ public class LevelTransitionScreen : SPBehavior
 			audioSource.volume = Mathf.Lerp (startVol, endVolume, t);
 			yield return null;
 		}
+
+		if (onComplete != null)
+			onComplete();
 	}
 
 	IEnumerator UnlockAllTransition()

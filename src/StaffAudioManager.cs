@@ -45,12 +45,12 @@ public class StaffAudioManager : SPBehavior
 	private void Start() 
 	{
 		// Determine the correct amount to flat and sharpen the audio clips by
-		// With a 12-TET scale, you raise or lower a note by multiplying it by the 12th root of 2
+		// With a 12-TET scale, you raise or lower a note by multiplying or dividing it by the 12th root of 2
 		float birdModifier = 0.059460044f;
-		// Worked values: the flat ratio is 1 - 0.05946 = 0.94054 and the sharp ratio is 1.05946.
+		// Worked values: the flat ratio is 1 / 1.05946 = 0.94387 and the sharp ratio is 1.05946.
 		// SetFloat only takes effect if the mixers expose parameters named exactly "flatbird" and
 		// "sharpbird".
-		flatBirdPitch.SetFloat("flatbird", (1f - birdModifier));
+		flatBirdPitch.SetFloat("flatbird", (1f / (1f + birdModifier)));
 		sharpBirdPitch.SetFloat("sharpbird", (1f + birdModifier));
 	}
 }

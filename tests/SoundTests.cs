@@ -23,7 +23,7 @@ public class SoundTests
 				float flat, sharp;
 				Assert.True(audio.flatBirdPitch.GetFloat("flatbird", out flat));
 				Assert.True(audio.sharpBirdPitch.GetFloat("sharpbird", out sharp));
-				Assert.Equal(0.94054f, flat, 4);
+				Assert.Equal(0.94387f, flat, 4);
 				Assert.Equal(1.05946f, sharp, 4);
 
 				// The Normal bird starts on C3 (sharp), then goes down to B2 (flat) and flies.
