@@ -1,8 +1,7 @@
 // Part of the start (host/): the console program that builds the game's scenes in code and runs
 // them on the engine stand-in. Not part of Unity. This file builds the two scenes — the loader
 // scene "Loader" and the game scene "BirdGameScene" — and the prefabs the game instantiates, in
-// place of the Unity scene and prefab files. The wiring follows SCENE.md (tags, components,
-// children and field values per script) and the geometry in DESIGN.md ("Prefab geometry").
+// place of the Unity scene and prefab files.
 // Art is blank: named Sprite and AudioClip objects with no content.
 
 using System;
@@ -17,8 +16,8 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// Builds the scenes in code and registers them with the engine driver.
-/// Tests call <see cref="Register"/> after EngineDriver.Reset() and then EngineDriver.LoadScene("Loader")
-/// (or "BirdGameScene" directly).
+/// The start and the tests call <see cref="Start"/>, which resets the driver, calls <see cref="Register"/>
+/// and loads "Loader".
 /// </summary>
 public static class SceneBuilder
 {
@@ -29,7 +28,7 @@ public static class SceneBuilder
     // reaches BirdBucket's show lines (y 5.25, -5.1) and the tucked bucket's birds stay out of view.
     public const float CameraSize = 5.5f;
 
-    // Staff prefab geometry (DESIGN.md "Prefab geometry"): rows at local y -0.5 + 0.25 i.
+    // Staff prefab geometry: rows at local y -0.5 + 0.25 i.
     public const int RowCount = 15;
     public const float RowBottomY = -0.5f;
     public const float RowStep = 0.25f;
@@ -197,7 +196,7 @@ public static class SceneBuilder
     // ------------------------------------------------------------------------------------------
 
     /// <summary>
-    /// Builds every object of "BirdGameScene" (SCENE.md section 6a) and the prefabs (section 6b).
+    /// Builds every object of "BirdGameScene" and the prefabs.
     /// Build order: LevelLoadingManager first, so its Start (which reloads the worlds from the save
     /// folder) runs before the worlds' Start.
     /// </summary>

@@ -1,4 +1,4 @@
-// Issue 5, job 6: the bird bucket (WorldThree level 3 "Snow Bucket"), played with the mouse through the start.
+// The bird bucket (WorldThree level 3 "Snow Bucket"), played with the mouse through the start.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 4, jobs 3-5: the title, world select and level select, played through the start.
+// The title, world select and level select, played through the start.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 5, jobs 1-3: the pause menu, back to level select, and the quit prompt, played through the start.
+// The pause menu, back to level select, and the quit prompt, played through the start.
 using System.Linq;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;

@@ -1,4 +1,4 @@
-// Issue 4, jobs 6-8 and 10: a puzzle's setup, its flight, the outcome and the way on to the next level,
+// A puzzle's setup, its flight, the outcome and the way on to the next level,
 // played through the start.
 using System.Linq;
 using UnityEngine;

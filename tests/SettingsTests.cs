@@ -1,4 +1,4 @@
-// Issue 5, job 4: the settings screen (tint, colour option, unlock all), played through the start.
+// The settings screen (tint, colour option, unlock all), played through the start.
 using System.Linq;
 using UnityEngine;
 using Xunit;

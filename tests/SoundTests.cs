@@ -1,4 +1,4 @@
-// Issue 5, job 5: key signatures and the staff birds' sounds, played through the start.
+// Key signatures and the staff birds' sounds, played through the start.
 using System.Linq;
 using UnityEngine;
 using Xunit;

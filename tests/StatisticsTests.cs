@@ -1,4 +1,4 @@
-// Issue 4, job 9: time and attempts, the first solve saved into the world file, and the achievements.
+// Time and attempts, the first solve saved into the world file, and the achievements.
 using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;

@@ -1,5 +1,5 @@
-// Issue 4, job 2: the world files in the data folder, across runs and versions. Also the save-folder helpers
-// the issue 4 tests share (a player's earlier progress, written as the game itself would have left it).
+// The world files in the data folder, across runs and versions. Also the save-folder helpers
+// the other tests share (a player's earlier progress, written as the game itself would have left it).
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
