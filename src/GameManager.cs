@@ -149,7 +149,7 @@ public class GameManager : SPBehavior {
 		private void OnEnable(){
 			BirdNest.OnSuccessfulBird += OnSuccessfulBird;
 			BirdNest.OnFailedBird += OnFailedBird;
-			SelectionManager.OnSetSelectedDevice += OnSetSelectedDevice;
+			SelectionManager.OnSetSelectedObject += OnSetSelectedObject;
 			NextLevelButton.OnStartNextALevelLoad += OnStartNextALevelLoad;
 			LevelTransitionScreen.OnTransitionOver += OnTransitionOver;
 			FlightBird.OnMultiplyRemoval += OnMultiplyRemoval;
@@ -160,7 +160,7 @@ public class GameManager : SPBehavior {
 		private void OnDisable(){
 			BirdNest.OnSuccessfulBird -= OnSuccessfulBird;
 			BirdNest.OnFailedBird -= OnFailedBird;
-			SelectionManager.OnSetSelectedDevice -= OnSetSelectedDevice;
+			SelectionManager.OnSetSelectedObject -= OnSetSelectedObject;
 			NextLevelButton.OnStartNextALevelLoad -= OnStartNextALevelLoad;
 			LevelTransitionScreen.OnTransitionOver -= OnTransitionOver;
 			FlightBird.OnMultiplyRemoval -= OnMultiplyRemoval;
@@ -185,7 +185,7 @@ public class GameManager : SPBehavior {
 			StartCoroutine(FailedBirdRoutine());
 		}
 
-		private void OnSetSelectedDevice(GameObject o){
+		private void OnSetSelectedObject(GameObject o){
 			if(o.GetComponent<StaffBird>()){
 				selectedBird = staffBirdList.IndexOf(o.GetComponent<StaffBird>());
 			}

@@ -23,9 +23,9 @@ public class PuzzleUIManagerButton : SPBehavior
         GameManager.OnStaffSetup            += OnStaffSetup;
         GameManager.OnPreFlight             += OnPreFlight;
         GameManager.OnStartFlight           += OnStartFlight;
-        // On reset, OnFailedLevel hides only Stop and FlightPause and leaves the other buttons as
+        // On reset, OnResetLevel hides only Stop and FlightPause and leaves the other buttons as
         // they are.
-        GameManager.OnResetLevel            += OnFailedLevel;
+        GameManager.OnResetLevel            += OnResetLevel;
         GameManager.OnPauseGame             += OnPauseGame;
         GameManager.OnSuccessfulFlight      += OnSuccessfulFlight;
         GameManager.OnRunTutorial           += OnRunTutorial;
@@ -37,7 +37,7 @@ public class PuzzleUIManagerButton : SPBehavior
         GameManager.OnStaffSetup            -= OnStaffSetup;
         GameManager.OnPreFlight             -= OnPreFlight;
         GameManager.OnStartFlight           -= OnStartFlight;
-        GameManager.OnResetLevel            -= OnFailedLevel;
+        GameManager.OnResetLevel            -= OnResetLevel;
         GameManager.OnPauseGame             -= OnPauseGame;
         GameManager.OnSuccessfulFlight      -= OnSuccessfulFlight;
         GameManager.OnRunTutorial           -= OnRunTutorial;
@@ -112,7 +112,7 @@ public class PuzzleUIManagerButton : SPBehavior
         }
     }
 
-    private void OnFailedLevel()
+    private void OnResetLevel()
     {
         if(buttonType == PuzzleUIManager.ButtonType.Stop || buttonType == PuzzleUIManager.ButtonType.FlightPause)
         {

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SelectionManager : SPBehavior {
     private GameObject selectedObject;
     public delegate void SetSelectedObjectDelegate(GameObject obj);
-    public static event SetSelectedObjectDelegate OnSetSelectedDevice;
+    public static event SetSelectedObjectDelegate OnSetSelectedObject;
 
     #region event handlers
 
@@ -36,11 +36,11 @@ public class SelectionManager : SPBehavior {
     #endregion
 
     /// <summary>
-    /// Only raises OnSetSelectedDevice. It does not change SelectedObject itself.
+    /// Only raises OnSetSelectedObject. It does not change SelectedObject itself.
     /// </summary>
     public void SelectObject(GameObject obj)
     {
-        if (OnSetSelectedDevice != null)
-            OnSetSelectedDevice(obj);
+        if (OnSetSelectedObject != null)
+            OnSetSelectedObject(obj);
     }
 }

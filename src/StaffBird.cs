@@ -170,7 +170,7 @@ public class StaffBird : SPBehavior
         GameManager.OnNextLevel += OnNextLevel;
         GameManager.OnBackToLevelSelect += OnBackToLevelSelect;
         GameManager.OnPauseGame += OnPauseGame;
-        SelectionManager.OnSetSelectedDevice += OnSetSelectedDevice;
+        SelectionManager.OnSetSelectedObject += OnSetSelectedObject;
         FlightBird.OnBirdSentBack += OnBirdSentBack;
     }
 
@@ -185,7 +185,7 @@ public class StaffBird : SPBehavior
         GameManager.OnNextLevel -= OnNextLevel;
         GameManager.OnBackToLevelSelect -= OnBackToLevelSelect;
         GameManager.OnPauseGame -= OnPauseGame;
-        SelectionManager.OnSetSelectedDevice -= OnSetSelectedDevice;
+        SelectionManager.OnSetSelectedObject -= OnSetSelectedObject;
         FlightBird.OnBirdSentBack -= OnBirdSentBack;
     }
 
@@ -273,7 +273,7 @@ public class StaffBird : SPBehavior
     /// <summary>
     /// Only one device is selected at a time. Every other bird deselects itself.
     /// </summary>
-    private void OnSetSelectedDevice(GameObject obj)
+    private void OnSetSelectedObject(GameObject obj)
     {
         if(obj == this.gameObject)
         {
