@@ -105,9 +105,9 @@ public class BackgroundManager : SPBehavior {
         // The flourish starts hidden so that only the Old case shows it.
         oldBackdropFlourish.enabled = false;
 		// One index is used for both poles so the left and right poles always match.
-		int poleSprite = UnityEngine.Random.Range(0, poleSpriteList.Count);
-		leftPole.sprite = poleSpriteList[poleSprite];
-		rightPole.sprite = poleSpriteList[poleSprite];
+		int poleIndex = UnityEngine.Random.Range(0, poleSpriteList.Count);
+		leftPole.sprite = poleSpriteList[poleIndex];
+		rightPole.sprite = poleSpriteList[poleIndex];
 
 		// The alpha is reset on every call because the Old case raises it to 1.
 		skylineSprite.SetAlpha(0.5f);

@@ -290,18 +290,18 @@ public class BirdBucket : SPBehavior {
                 yield return null;
             } else {
                 // Needs a camera tagged MainCamera. Only the world y is compared below.
-                Vector3 screenMousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                Vector3 worldMousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
                 switch (staffPosition) {
                     case Staff.StaffPagePosition.PageTop:
                         // The show line (5.25) and hide line (4.5) differ, so a cursor near one
                         // edge does not flip between show and hide every frame.
-                        if (screenMousePosition.y >= 5.25f && !showingBucket) {
+                        if (worldMousePosition.y >= 5.25f && !showingBucket) {
                             showingBucket = true;
                             StopCoroutine("HideBirdBucket");
                             StartCoroutine("ShowBirdBucket");
                         }
-                        if (screenMousePosition.y < 4.5f && showingBucket) {
+                        if (worldMousePosition.y < 4.5f && showingBucket) {
                             showingBucket = false;
                             StopCoroutine("ShowBirdBucket");
                             StartCoroutine("HideBirdBucket");
@@ -310,12 +310,12 @@ public class BirdBucket : SPBehavior {
                         break;
                     case Staff.StaffPagePosition.PageBottom:
                         // Same band for a bottom staff: shown at or below -5.1, hidden above -3.6.
-                        if (screenMousePosition.y <= -5.1f && !showingBucket) {
+                        if (worldMousePosition.y <= -5.1f && !showingBucket) {
                             showingBucket = true;
                             StopCoroutine("HideBirdBucket");
                             StartCoroutine("ShowBirdBucket");
                         }
-                        if (screenMousePosition.y > -3.6f && showingBucket) {
+                        if (worldMousePosition.y > -3.6f && showingBucket) {
                             showingBucket = false;
                             StopCoroutine("ShowBirdBucket");
                             StartCoroutine("HideBirdBucket");

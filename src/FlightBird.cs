@@ -849,11 +849,11 @@ public class FlightBird : SPBehavior
 				// paused, so it never multiplies another parked bird.
 				if (isMultiplyBird)
 				{
-					FlightBird newF = col.GetComponent<FlightBird>();
+					FlightBird otherBird = col.GetComponent<FlightBird>();
 				
-					if (newF.flightIsEnabled && !newF.flightPauseEnabled)
+					if (otherBird.flightIsEnabled && !otherBird.flightPauseEnabled)
 					{
-						newF.MultiplyValue(birdValue);
+						otherBird.MultiplyValue(birdValue);
 						StartCoroutine(PauseBirdRoutine());
 					}
 				}

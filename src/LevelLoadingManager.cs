@@ -75,52 +75,52 @@ public class LevelLoadingManager : SPBehavior
     /// </summary>
     void LoadAllPuzzleData()
     {
-        for (int levelIndex = 0; levelIndex < puzzleLevelList.Count; ++levelIndex )
+        for (int worldIndex = 0; worldIndex < puzzleLevelList.Count; ++worldIndex )
         {
-            string filePath = System.IO.Path.Combine(Application.dataPath, puzzleLevelList[levelIndex].name + ".json");
+            string filePath = System.IO.Path.Combine(Application.dataPath, puzzleLevelList[worldIndex].name + ".json");
             if (System.IO.File.Exists(filePath))
             {
                 string dataAsJson = System.IO.File.ReadAllText(filePath);
                 // Fields absent from the file keep their current in-memory values rather than
                 // being reset.
-                JsonUtility.FromJsonOverwrite(dataAsJson, puzzleLevelList[levelIndex]);
+                JsonUtility.FromJsonOverwrite(dataAsJson, puzzleLevelList[worldIndex]);
 
                 // World-level fields always take the updater's values. Per-puzzle content is
                 // replaced only for unsolved puzzles, so solved progress survives.
                 if (Loader.ApplyUpdate || forceUpdate)
                 {
                     Debug.Log("Applying Update to levels");
-                    puzzleLevelList[levelIndex].environmentType = puzzleUpdaterList[levelIndex].environmentType;
-                    puzzleLevelList[levelIndex].amountToUnlock = puzzleUpdaterList[levelIndex].amountToUnlock;
-                    puzzleLevelList[levelIndex].unlockNextWorldAchString = puzzleUpdaterList[levelIndex].unlockNextWorldAchString;
-                    puzzleLevelList[levelIndex].beatAllAchString = puzzleUpdaterList[levelIndex].beatAllAchString;
+                    puzzleLevelList[worldIndex].environmentType = puzzleUpdaterList[worldIndex].environmentType;
+                    puzzleLevelList[worldIndex].amountToUnlock = puzzleUpdaterList[worldIndex].amountToUnlock;
+                    puzzleLevelList[worldIndex].unlockNextWorldAchString = puzzleUpdaterList[worldIndex].unlockNextWorldAchString;
+                    puzzleLevelList[worldIndex].beatAllAchString = puzzleUpdaterList[worldIndex].beatAllAchString;
 
-                    for (int i = 0; i < puzzleLevelList[levelIndex].GamePuzzleList.Count; ++i)
+                    for (int i = 0; i < puzzleLevelList[worldIndex].GamePuzzleList.Count; ++i)
                     {
                         
                         // Solved puzzles keep their saved layout and solved flag untouched.
-                        if (puzzleLevelList[levelIndex].GamePuzzleList[i].levelIsSolved == false)
+                        if (puzzleLevelList[worldIndex].GamePuzzleList[i].levelIsSolved == false)
                         {
-                            OverwritePuzzle(puzzleLevelList[levelIndex].GamePuzzleList[i], puzzleUpdaterList[levelIndex].GamePuzzleList[i]);
-                            Debug.Log("Updating puzzle: World " + levelIndex + ", Level " + i);
+                            OverwritePuzzle(puzzleLevelList[worldIndex].GamePuzzleList[i], puzzleUpdaterList[worldIndex].GamePuzzleList[i]);
+                            Debug.Log("Updating puzzle: World " + worldIndex + ", Level " + i);
                         }
                         else
                         {
-                            Debug.Log("World " + levelIndex + ", Level " + i + " has been solved. Not updating");
+                            Debug.Log("World " + worldIndex + ", Level " + i + " has been solved. Not updating");
                         }
                     }
 
                     // Written back so the next start reads the updated data rather than
                     // re-applying it.
-                    dataAsJson = JsonUtility.ToJson(puzzleLevelList[levelIndex], true);
-                    System.IO.File.WriteAllText(Application.dataPath + "/" + puzzleLevelList[levelIndex].name + ".json", dataAsJson);
+                    dataAsJson = JsonUtility.ToJson(puzzleLevelList[worldIndex], true);
+                    System.IO.File.WriteAllText(Application.dataPath + "/" + puzzleLevelList[worldIndex].name + ".json", dataAsJson);
                 }
                 
             }
             else
             {
-                string dataAsJson = JsonUtility.ToJson(puzzleLevelList[levelIndex], true);
-                System.IO.File.WriteAllText(Application.dataPath + "/" + puzzleLevelList[levelIndex].name + ".json", dataAsJson);
+                string dataAsJson = JsonUtility.ToJson(puzzleLevelList[worldIndex], true);
+                System.IO.File.WriteAllText(Application.dataPath + "/" + puzzleLevelList[worldIndex].name + ".json", dataAsJson);
             }
         }
     }

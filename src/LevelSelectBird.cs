@@ -28,7 +28,7 @@ public class LevelSelectBird : SPBehavior {
 	Vector3 normalSize;
 	Vector3 largeSize;
 
-	bool mouseInsideWorld;
+	bool mouseInsideBird;
 
 	void OnEnable(){
 		LevelSelectManager.OnEnableLevelSelect += OnEnableLevelSelect;
@@ -213,7 +213,7 @@ public class LevelSelectBird : SPBehavior {
 	public void UnHighlightLevel(){
 		if(birdEnabled){
 			levelIsHighlighted = false;
-			if(!mouseInsideWorld){
+			if(!mouseInsideBird){
 				StopCoroutine("GrowBird");
 				StartCoroutine("ShrinkBird");
 			}
@@ -222,7 +222,7 @@ public class LevelSelectBird : SPBehavior {
 
 	void OnMouseEnter(){
 		if(birdEnabled){
-			mouseInsideWorld = true;
+			mouseInsideBird = true;
 			if(!levelIsHighlighted){
 				StopCoroutine("ShrinkBird");
 				StartCoroutine("GrowBird");
@@ -234,7 +234,7 @@ public class LevelSelectBird : SPBehavior {
 
 	void OnMouseExit(){
 		if(birdEnabled){
-			mouseInsideWorld = false;
+			mouseInsideBird = false;
 			if(!levelIsHighlighted){
 				StopCoroutine("GrowBird");
 				StartCoroutine("ShrinkBird");

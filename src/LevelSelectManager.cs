@@ -720,12 +720,12 @@ public class LevelSelectManager : SPBehavior
         lsRight.enabled = false;
     }
 
-    public void ShowLevelInfoText(int x, string s, Vector3 birdPos, InfoTextPosition pos)
+    public void ShowLevelInfoText(int attempts, string timeText, Vector3 birdPos, InfoTextPosition pos)
     {
-        // For example, "Attempts: 3\nTime: " followed by s on the second line.
+        // For example, "Attempts: 3\nTime: " followed by timeText on the second line.
         levelInfoText.Text = "Attempts: "
-                                     + x + "\nTime: " +
-                                     s;
+                                     + attempts + "\nTime: " +
+                                     timeText;
 
         levelInfoTextRenderer.enabled = true;
 
@@ -762,10 +762,10 @@ public class LevelSelectManager : SPBehavior
         infoTextBG.enabled = false;
     }
 
-    public void ShowWorldInfoText(int x, int y, Vector3 worldPos, InfoTextPosition pos)
+    public void ShowWorldInfoText(int solvedLevels, int levelCount, Vector3 worldPos, InfoTextPosition pos)
     {
         // For example, "7/10\ncompleted".
-        levelInfoText.Text = x + "/" + y + "\ncompleted";
+        levelInfoText.Text = solvedLevels + "/" + levelCount + "\ncompleted";
 
         levelInfoTextRenderer.enabled = true;
 

@@ -131,19 +131,19 @@ public class PickupTruck : SPBehavior
 		Vector3 truckPosition = truckSpriteRenderer.transform.localPosition;
 		while (truckIsActive)
 		{
-			float num = 0f;
+			float rumbleY = 0f;
 			if (truckRumbleDir < 0)
 			{
 				// Sides alternate. With base 0 and velocity 0.005, one tick picks 0..0.005 and the
 				// next picks 0..-0.005.
-				num = UnityEngine.Random.Range(truckPosition.y, truckPosition.y + rumbleVelocity);
+				rumbleY = UnityEngine.Random.Range(truckPosition.y, truckPosition.y + rumbleVelocity);
 			}
 			else
 			{
-				num = UnityEngine.Random.Range(truckPosition.y, truckPosition.y - rumbleVelocity);
+				rumbleY = UnityEngine.Random.Range(truckPosition.y, truckPosition.y - rumbleVelocity);
 			}
 			truckRumbleDir *= -1;
-			truckSpriteRenderer.transform.SetLocalY(num);
+			truckSpriteRenderer.transform.SetLocalY(rumbleY);
 			yield return new WaitForSeconds(rumbleSpeed);
 		}
 	}

@@ -205,12 +205,12 @@ public class Umbrella : SPBehavior
 
 	private void PlayFeetSound()
 	{
-		int num = UnityEngine.Random.Range(0, 100);
+		int roll = UnityEngine.Random.Range(0, 100);
 		// Pitch varies between 0.9 and 1 on each step.
 		float pitch = UnityEngine.Random.Range(0.9f, 1f);
 		audioSource.pitch = pitch;
 		// feetSounds must hold at least two clips, because indices 0 and 1 are both used.
-		if (IntExtension.Between(num, 0, 50))
+		if (IntExtension.Between(roll, 0, 50))
 		{
 			audioSource.PlayOneShot(feetSounds[0]);
 		}

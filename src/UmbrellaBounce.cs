@@ -67,10 +67,10 @@ public class UmbrellaBounce : SPBehavior {
 
     void PlayFeetSound() {
         // The int overload excludes 100, giving 0 to 99. Needs at least two clips in feetSounds.
-        int r1 = Random.Range(0, 100);
+        int roll = Random.Range(0, 100);
         float pitch = Random.Range(0.9f, 1.0f);
         audioSource.pitch = pitch;
-        if (r1.Between(0, 50)) {
+        if (roll.Between(0, 50)) {
             audioSource.PlayOneShot(feetSounds[0]);
         } else {
             audioSource.PlayOneShot(feetSounds[1]);
