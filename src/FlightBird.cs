@@ -773,12 +773,11 @@ public class FlightBird : SPBehavior
 			// The event is static, so every bird hears each success and only the named bird
 			// reacts.
 			Debug.Log("Flight bird going to nest", this.gameObject);
-			IEnumerator go = transform.ExtraSmoothStep(transform.position, n.transform.position, 1.0f, 0f, delegate ()
+			StartCoroutine(transform.ExtraSmoothStep(transform.position, n.transform.position, 1.0f, 0f, delegate ()
 			{
 				// After the bird has arrived
 				numberTextRenderer.enabled = false;
-			});
-			StartCoroutine(go);
+			}));
 
 
 			animator.SetTrigger("FlightSuccess");

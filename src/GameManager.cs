@@ -372,7 +372,7 @@ public class GameManager : SPBehavior {
 						inactiveStafflist.Remove(newStaff);
 						activeStaffList.Add(newStaff);
 					}else{
-						newStaff = (Staff)(Instantiate(staffPrefab));
+						newStaff = Instantiate(staffPrefab);
 						activeStaffList.Add(newStaff);
 					}
 
@@ -381,7 +381,7 @@ public class GameManager : SPBehavior {
 					}
 
 					newStaff.name = "Staff - " + s;
-					newStaff.staffType = (Staff.StaffType)curStaff.staffType;
+					newStaff.staffType = curStaff.staffType;
 					newStaff.musicScaleType = (Staff.MusicScaleType)curStaff.musicScaleType;
 
 					if(s == 0){
@@ -433,7 +433,7 @@ public class GameManager : SPBehavior {
 							inactiveStaffBirdList.Remove(newStaffBird);
 							activeStaffBirdList.Add(newStaffBird);
 						}else{
-							newStaffBird = (StaffBird)(Instantiate(staffBirdPrefab));
+							newStaffBird = Instantiate(staffBirdPrefab);
 							activeStaffBirdList.Add(newStaffBird);
 						}
 
@@ -470,7 +470,7 @@ public class GameManager : SPBehavior {
 							inactiveFlightBirdList.Remove(newFlight);
 							activeFlightBirdList.Add(newFlight);
 						}else{
-							newFlight = (FlightBird)(Instantiate(flightBirdPrefab));
+							newFlight = Instantiate(flightBirdPrefab);
 							activeFlightBirdList.Add(newFlight);
 						}
 
@@ -495,7 +495,7 @@ public class GameManager : SPBehavior {
 							inactiveBirdNestList.Remove(newNest);
 							activeBirdNestList.Add(newNest);
 						}else{
-							newNest = (BirdNest)(Instantiate(birdNestPrefab));
+							newNest = Instantiate(birdNestPrefab);
 							activeBirdNestList.Add(newNest);
 						}
 
@@ -520,7 +520,7 @@ public class GameManager : SPBehavior {
 							inactiveRepeatBarsList.Remove(newBar);
 							activeRepeatBarsList.Add(newBar);
 						}else{
-							newBar = (RepeatBars)(Instantiate(repeatBarsPrefab));
+							newBar = Instantiate(repeatBarsPrefab);
 							activeRepeatBarsList.Add(newBar);
 						}
 
@@ -618,14 +618,14 @@ public class GameManager : SPBehavior {
 
 	#region Instantiation
 		public void CreateNewPuzzle(){
-			Staff s = (Staff)(Instantiate(staffPrefab));
+			Staff s = Instantiate(staffPrefab);
 			s.name = "Staff - 0";
 			s.transform.SetY(topStaffY);
 		}
 
 		public void CreateNewStaff(){
 			if(staffList.Count < 2){
-				Staff s = (Staff)(Instantiate(staffPrefab));
+				Staff s = Instantiate(staffPrefab);
 				if(staffList.Count == 0){
 					s.name = "Staff - 0";
 					s.transform.SetY(topStaffY);
@@ -815,8 +815,7 @@ public class GameManager : SPBehavior {
 				Debug.LogWarning("*** RESUMING GAME ***");
 				highlightedPauseMenuOption = -1;
 
-				GameStateManager.GameState gs = prePauseState;
-				OnPauseGame(prePauseState, gs);
+				OnPauseGame(prePauseState, prePauseState);
 				yield return new WaitForEndOfFrame();
 				gameStateManager.gameState = prePauseState;
 			}

@@ -10,7 +10,7 @@ public class InvisibleButton : SPBehavior
     public delegate void OnButtonRelease();
 
     public event OnButtonPress OnPress;
-    public event OnButtonPress OnRelease;
+    public event OnButtonRelease OnRelease;
 
     Collider2D collider;
 

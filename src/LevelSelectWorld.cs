@@ -233,7 +233,7 @@ public class LevelSelectWorld : SPBehavior {
 
         for (int i=0; i<worldPuzzles.GamePuzzleList.Count; i++)
         {
-            LevelSelectBird newBird = Instantiate(levelSelectBirdPrefab) as LevelSelectBird;
+            LevelSelectBird newBird = Instantiate(levelSelectBirdPrefab);
             newBird.transform.eulerAngles = Vector3.zero;
             
 			newBird.SetupBird (this, i, worldPuzzles.GamePuzzleList[i]);

@@ -1232,17 +1232,17 @@ public class StaffBird : SPBehavior
         switch(birdType)
         {
             case BirdType.Normal:
-                // The float overload of Random.Range is used, with Count as an exclusive upper
-                // bound after the cast. An empty sprite list would fail to index.
-                imgIndex = (int)UnityEngine.Random.Range(0, normalBirdSpriteList.Count);
+                // The int overload of Random.Range is used, with Count as an exclusive upper
+                // bound. An empty sprite list would fail to index.
+                imgIndex = UnityEngine.Random.Range(0, normalBirdSpriteList.Count);
                 birdSprite.sprite = normalBirdSpriteList[imgIndex];
                 break;
             case BirdType.MoveUp:
-                imgIndex = (int)UnityEngine.Random.Range(0, upBirdSpriteList.Count);
+                imgIndex = UnityEngine.Random.Range(0, upBirdSpriteList.Count);
                 birdSprite.sprite = upBirdSpriteList[imgIndex];
                 break;
             case BirdType.MoveDown:
-                imgIndex = (int)UnityEngine.Random.Range(0, downBirdSpriteList.Count);
+                imgIndex = UnityEngine.Random.Range(0, downBirdSpriteList.Count);
                 birdSprite.sprite = downBirdSpriteList[imgIndex];
                 break;
             case BirdType.Static:
