@@ -188,13 +188,13 @@ public class CityBus : SPBehavior
 			{
 			case TargetSpot.OffScreen:
 				// The controller is handed out so OnPauseGame can freeze this tween.
-				yield return StartCoroutineEx(transform.ExtraSmoothStep(base.transform.position, new Vector3(targetXSpot, base.transform.position.y), RandomFloat(0.1f, 0.2f)), out controller);
+				yield return StartCoroutineEx(transform.ExtraSmoothStep(transform.position, new Vector3(targetXSpot, transform.position.y), RandomFloat(0.1f, 0.2f)), out controller);
 				break;
 			case TargetSpot.BusStop:
 			{
 				// The same speed is used for arriving and leaving, so both legs match.
 				float speed = RandomFloat(0.1f, 0.2f);
-				yield return StartCoroutineEx(transform.EaseIn(base.transform.position, new Vector3(busStopSprite.transform.position.x, base.transform.position.y), speed), out controller);
+				yield return StartCoroutineEx(transform.EaseIn(transform.position, new Vector3(busStopSprite.transform.position.x, transform.position.y), speed), out controller);
 				// Waits 3–10 s at the stop. The time only counts down while unpaused.
 				float time = UnityEngine.Random.Range(3f, 10f);
 				while (time > 0f)
@@ -207,7 +207,7 @@ public class CityBus : SPBehavior
 					time -= Time.deltaTime;
 					yield return null;
 				}
-				yield return StartCoroutineEx(transform.EaseOut(base.transform.position, new Vector3(targetXSpot, base.transform.position.y), speed), out controller);
+				yield return StartCoroutineEx(transform.EaseOut(transform.position, new Vector3(targetXSpot, transform.position.y), speed), out controller);
 				break;
 			}
 			}

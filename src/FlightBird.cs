@@ -282,7 +282,7 @@ public class FlightBird : SPBehavior
 		if (fadeOutFailController != null && fadeOutFailController.state == CoroutineState.Running)
 		{
 			fadeOutFailController.Stop();
-			birdSpriteRenderer.color = new Color(0f, 0f, 0f, 1f);
+			birdSpriteRenderer.color = Color.black;
 		}
 
         birdIsFalling = false;

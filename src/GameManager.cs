@@ -916,14 +916,14 @@ public class GameManager : SPBehavior {
 			tutorialText[3].Text = " = ";
 			tutorialText[4].Text = (n + f).ToString();
 
-			StartCoroutine(FadeTypogenicText(tutorialText[0], new Color(0,0,0,0), new Color(0,0,0,1), 0.4f, 0, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[1], new Color(0,0,0,0), new Color(0,0,0,1), 0.4f, 0.5f, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[2], new Color(0,0,0,0), new Color(0,0,0,1), 0.4f, 1f, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[3], new Color(0,0,0,0), new Color(0,0,0,1), 0.4f, 1.5f, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[4], new Color(0,0,0,0), new Color(0,0,0,1), 0.5f, 1.75f, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[0], Color.clear, Color.black, 0.4f, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[1], Color.clear, Color.black, 0.4f, 0.5f, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[2], Color.clear, Color.black, 0.4f, 1f, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[3], Color.clear, Color.black, 0.4f, 1.5f, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[4], Color.clear, Color.black, 0.5f, 1.75f, null));
 
 			//Show Nest
-			StartCoroutine(FadeTypogenicText(tutorialNestText, new Color(0,0,0,0), new Color(0,0,0,1), 0.5f, 2.5f, null));
+			StartCoroutine(FadeTypogenicText(tutorialNestText, Color.clear, Color.black, 0.5f, 2.5f, null));
 			StartCoroutine(tutorialNest.FadeEaseIn(0, 1, 0.5f, 2.5f, null));
 
 			//Show Checkmark or X
@@ -936,14 +936,14 @@ public class GameManager : SPBehavior {
 			yield return StartCoroutine(tutorialCheck.FadeEaseIn(0, 1, 0.5f, 2.85f, null));
 
 			StartCoroutine(tutorialCheck.FadeEaseIn(1, 0, 0.5f, 0, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[0], new Color(0,0,0,1), new Color(0,0,0,0), 1, 0, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[1], new Color(0,0,0,1), new Color(0,0,0,0), 1, 0, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[2], new Color(0,0,0,1), new Color(0,0,0,0), 1, 0, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[3], new Color(0,0,0,1), new Color(0,0,0,0), 1, 0, null));
-			StartCoroutine(FadeTypogenicText(tutorialText[4], new Color(0,0,0,1), new Color(0,0,0,0), 1, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[0], Color.black, Color.clear, 1, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[1], Color.black, Color.clear, 1, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[2], Color.black, Color.clear, 1, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[3], Color.black, Color.clear, 1, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialText[4], Color.black, Color.clear, 1, 0, null));
 
 			//Hide Nest
-			StartCoroutine(FadeTypogenicText(tutorialNestText, new Color(0,0,0,1), new Color(0,0,0,0), 0.5f, 0, null));
+			StartCoroutine(FadeTypogenicText(tutorialNestText, Color.black, Color.clear, 0.5f, 0, null));
 			yield return StartCoroutine(tutorialNest.FadeEaseIn(1, 0, 0.5f, 0, null));
 
 			HideTutorialText();

@@ -61,8 +61,8 @@ public class OtherEffects : SPBehavior
 
 	void Start()
 	{
-		volanteText.ColorTopLeft = new Color(0f, 0f, 0f, 0f);
-		volanteTextRenderer.material.SetColor("_OutlineColor", new Color(0f, 0f, 0f, 0f));
+		volanteText.ColorTopLeft = Color.clear;
+		volanteTextRenderer.material.SetColor("_OutlineColor", Color.clear);
 		StartCoroutine(ReadInputRoutine());
 		volanteTextRenderer.enabled = false;
 		tiltShift.blurArea = 0f;
@@ -115,8 +115,8 @@ public class OtherEffects : SPBehavior
 
 	IEnumerator FadeVolanteText()
 	{
-		Color startColor = new Color(0f, 0f, 0f, 0f);
-		Color endColor = new Color(0f, 0f, 0f, 1f);
+		Color startColor = Color.clear;
+		Color endColor = Color.black;
 
 		float currentLerpTime = 0f;
 		float lerpTime =  1f;
@@ -146,8 +146,8 @@ public class OtherEffects : SPBehavior
 
 		yield return new WaitForSeconds(.5f);
 
-		startColor = new Color(0f, 0f, 0f, 1f);
-		endColor = new Color(0f, 0f, 0f, 0f);
+		startColor = Color.black;
+		endColor = Color.clear;
 		
 		currentLerpTime = 0f;
 		lerpTime =  1f;

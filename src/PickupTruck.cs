@@ -158,7 +158,7 @@ public class PickupTruck : SPBehavior
 		}
 		truckIsActive = false;
 		truckIsDriving = false;
-		base.transform.Set(15f, -4.75f, 0f);
+		transform.Set(startX, -4.75f, 0f);
 		truckSpriteRenderer.enabled = false;
 		cargoSpriteRenderer.enabled = false;
 		// Fades out only if the engine is playing. The source stops when the fade completes.
@@ -190,8 +190,8 @@ public class PickupTruck : SPBehavior
 			cargoSpriteRenderer.transform.SetLocalX(-1.8f);
 		}
 		// The pit stop is chosen after x is set, at the truck's current height, anywhere in -8..8.
-		targetPitStop = new Vector3(UnityEngine.Random.Range(-8f, 8f), base.transform.position.y, 0f);
-		targetPosition = new Vector3(targetXSpot, base.transform.position.y, 0f);
+		targetPitStop = new Vector3(UnityEngine.Random.Range(-8f, 8f), transform.position.y, 0f);
+		targetPosition = new Vector3(targetXSpot, transform.position.y, 0f);
 	}
 
 	private IEnumerator NewDriveTruckRoutine()
@@ -210,7 +210,7 @@ public class PickupTruck : SPBehavior
 			audioSource.Play();
 			// With fadeSpeed 0.5 the fade lasts 1/0.5 = 2 s and ends at volume 0.1.
 			StartCoroutine(FadeAudio(0f, 0.1f, 0.5f));
-			yield return StartCoroutineEx(transform.ExtraSmoothStep(base.transform.position, targetPitStop, speed), out controller);
+			yield return StartCoroutineEx(transform.ExtraSmoothStep(transform.position, targetPitStop, speed), out controller);
 			// Waits 4–15 s at the pit stop, counted only while unpaused.
 			float waitTime = UnityEngine.Random.Range(4f, 15f);
 			while (waitTime > 0f)
@@ -223,7 +223,7 @@ public class PickupTruck : SPBehavior
 				waitTime -= Time.deltaTime;
 				yield return null;
 			}
-			yield return StartCoroutineEx(transform.ExtraSmoothStep(base.transform.position, targetPosition, speed), out controller);
+			yield return StartCoroutineEx(transform.ExtraSmoothStep(transform.position, targetPosition, speed), out controller);
 			// The fade-out runs alongside. Sprites hide at once while the sound trails off.
 			StartCoroutine(FadeAudio(audioSource.volume, 0f, 0.5f, delegate
 			{

@@ -339,7 +339,7 @@ public class StaffBird : SPBehavior
         normalArrowSize = upArrow.transform.localScale;
         smallArrowSize = upArrow.transform.localScale * 0.75f;
 
-        valueText.ColorTopLeft = new Color(0, 0, 0, 0);
+        valueText.ColorTopLeft = Color.clear;
         valueTextRenderer.material.SetColor("_OutlineColor", new Color(1, 1, 1, 0));
     }
 
@@ -356,7 +356,7 @@ public class StaffBird : SPBehavior
             staffRowGOList.Add(s.musicRows[i].gameObject);
         }
 
-        valueText.ColorTopLeft = new Color(0, 0, 0, 0);
+        valueText.ColorTopLeft = Color.clear;
 
         if (valueTextRenderer)
         {

@@ -129,7 +129,7 @@ public class Umbrella : SPBehavior
 	private void Start()
 	{
 		spriteRenderer.enabled = false;
-		startY = base.transform.position.y;
+		startY = transform.position.y;
 		// The band is centred on the start height. For example, startY 0 and spread 2 give yBottom
 		// -1 and yTop 1.
 		yTop = startY + spread / 2f;
@@ -156,7 +156,7 @@ public class Umbrella : SPBehavior
 		while (bounceEnabled)
 		{
 			// Starts from the current height, so a restart carries on without a jump.
-			float y = base.transform.position.y;
+			float y = transform.position.y;
 			while (y < yTop)
 			{
 				y += Time.deltaTime * bounceSpeed;
@@ -182,7 +182,7 @@ public class Umbrella : SPBehavior
 		while (umbrellaEnabled)
 		{
 			StartMoving();
-			float x = base.transform.position.x;
+			float x = transform.position.x;
 			// Walks until x passes -14. Pause holds x where it is.
 			while (x > -14f)
 			{
