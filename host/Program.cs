@@ -43,7 +43,7 @@ internal static class Program
         if (!Guard(() => SceneBuilder.Start(options)))
             return 1;
 
-        TextReader input = script != null ? (TextReader)File.OpenText(script) : Console.In;
+        TextReader input = script != null ? File.OpenText(script) : Console.In;
         using (input)
         {
             string line;

@@ -341,7 +341,7 @@ public static class SceneBuilder
         lsm.fadeScreen = fadeScreen;
 
         lsm.maskFaders = new List<SpriteRenderer>();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < WorldPositions.Length; i++)
         {
             Vector3 p = WorldPositions[i];
             SpriteRenderer mask = AddSprite(Make("MaskFader" + i, lsmGo.transform, p.x, p.y), "mask_fader_" + i, Color.white);
@@ -417,7 +417,7 @@ public static class SceneBuilder
         string[] headerNames = { "tint", "color option", "unlock" };
         sm.settingHeaders = new List<TypogenicText>();
         sm.settingHeaderColliderList = new List<SettingHeaderCollider>();
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < headerNames.Length; i++)
         {
             sm.settingHeaders.Add(AddText(Make("Header" + i, smGo.transform, -3.5f, rowY[i]), headerNames[i], 1f));
             GameObject hcGo = Make("HeaderCollider" + i, smGo.transform, -3.5f, rowY[i], null, -1f);
@@ -448,7 +448,7 @@ public static class SceneBuilder
             SettingsArrow.WhichArrow.Nada, SettingsArrow.WhichArrow.Nada,
         };
         sm.settingsArrows = new List<SettingsArrow>();
-        for (int k = 0; k < 6; k++)
+        for (int k = 0; k < kinds.Length; k++)
         {
             int row = k / 2;
             // Tint and colour arrows flank their values; the unlock pair sits above and below the
@@ -847,9 +847,9 @@ public static class SceneBuilder
         float[] ys = { AboveY, AboveY, BelowY, BelowY };
         staff.startPositions = new List<Transform>();
         staff.nestStartPosition = new List<Transform>();
-        for (int c = 0; c < 4; c++)
+        for (int c = 0; c < corners.Length; c++)
             staff.startPositions.Add(Make("StartPos_" + corners[c], root.transform, xs[c] * FlightStartX, ys[c]).transform);
-        for (int c = 0; c < 4; c++)
+        for (int c = 0; c < corners.Length; c++)
             staff.nestStartPosition.Add(Make("NestPos_" + corners[c], root.transform, xs[c] * NestX, ys[c]).transform);
 
         staff.volanteSolution = new VolanteSolution();
